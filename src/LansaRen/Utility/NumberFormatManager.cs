@@ -97,7 +97,7 @@ namespace LansaRen.Utility
         /// Truncates, e.g. 2,500,000 -&gt; "2M"; below a million the full grouped number is shown,
         /// negatives give "0".
         /// </summary>
-        public static string ToStringMoneyShortFormat(int value)
+        public static string ToStringMoneyShortFormat(this int value)
         {
             if((value)/1000000000000 > 0)//trillion
             {

@@ -1,0 +1,5 @@
+// Stands in for Unity's UnityEngine.SceneManagement (only the namespace is named by src; scenes load via Application.LoadLevel).
+namespace UnityEngine.SceneManagement
+{
+	public static class SceneManager { }
+}
