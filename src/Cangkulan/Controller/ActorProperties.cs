@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using CangkulanServer.Game;
-using Cangkulan.UI;
+using ParameterCode = Cangkulan.Photon.Enums.ParameterCode;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,7 +1,6 @@
 using ExitGames.Client.Photon;
 using UnityEngine;
 using UnityEngine.Events;
-using Cangkulan.UI;
 
 namespace Cangkulan.Controller
 {

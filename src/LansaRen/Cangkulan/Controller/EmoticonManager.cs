@@ -1,4 +1,3 @@
-using LansaRen.Cangkulan.Asset.Scripts.Domain;
 using LansaRen.Cangkulan.View;
 using LansaRen.Utility;
 using UnityEngine;

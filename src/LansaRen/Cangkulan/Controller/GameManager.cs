@@ -4,7 +4,6 @@ using LansaRen.Cangkulan.Model;
 using LansaRen.Cangkulan.View;
 using Cangkulan.Controller;
 using LansaRen.Cangkulan.Controller.HttpRequest;
-using UnityEngine.SceneManagement;
 using System;
 using UnityEngine.UI;
 using System.Collections.Generic;

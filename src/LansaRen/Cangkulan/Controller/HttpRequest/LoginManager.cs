@@ -382,7 +382,7 @@ namespace LansaRen.Cangkulan.Controller.HttpRequest
         private void OnFacebookAuth(FB_APIResult res)
         {
             Debug.Log("on facebook auth isSucces : " + res.IsSucceeded + ", responce : " + res.Responce + ", error : " + res.Error + ", login status : " + SA_Singleton<SPFacebook>.Instance.IsLoggedIn);
-            if (!res.IsSucceeded && SA_Singleton<SPFacebook>.Instance.IsLoggedIn)
+            if (res.IsSucceeded && SA_Singleton<SPFacebook>.Instance.IsLoggedIn)
             {
                 Debug.Log("auth success ");
                 SA_Singleton<SPFacebook>.instance.LoadUserData();
@@ -435,7 +435,7 @@ namespace LansaRen.Cangkulan.Controller.HttpRequest
         private void OnFacebookUserDataRequestComplete(FB_APIResult res)
 		{
             Debug.Log("on load user data isSucces : " + res.IsSucceeded + ", responce : " + res.Responce + ", error : " + res.Error + ", login status : " + SA_Singleton<SPFacebook>.Instance.IsLoggedIn);
-            if(!res.IsSucceeded)
+            if(res.IsSucceeded)
 			{		
 				Debug.Log("data sucess loaded");
 
@@ -704,7 +704,7 @@ namespace LansaRen.Cangkulan.Controller.HttpRequest
 					if (_loadingPanel != null && _loadingPanel.activeInHierarchy) 
 					{
 						_firstLoadingView.UpdateProgressBar (1f);
-					} else if (!GameManager.IsRejoin) {
+					} else if (!Multiplayer.GameManager.IsRejoin) {
 						StartGame ();
 					}
 				}
@@ -765,7 +765,7 @@ namespace LansaRen.Cangkulan.Controller.HttpRequest
 							_firstLoadingView.UpdateProgressBar (1f);
 						} 
 
-						if (!GameManager.IsRejoin)
+						if (!Multiplayer.GameManager.IsRejoin)
 						{
 							if (!_isGuestToFacebookLogin) 
 							{

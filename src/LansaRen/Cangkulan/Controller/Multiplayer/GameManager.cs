@@ -2,13 +2,9 @@ using Assets.Scripts.Connectors.Operations;
 using Cangkulan.Controller;
 using LansaRen.Cangkulan.Model;
 using LansaRen.Cangkulan.View;
-using LansaRen.Cangkulan.Model.Main;
-using LansaRen.Cangkulan.Model.Web.Shop;
-using LansaRen.Cangkulan.View.Shop;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using CangkulanServer.Configuration;
 using CangkulanServer.Operations;
 using LansaRen.Cangkulan.Controller;
 using LansaRen.Cangkulan.Controller.Menu;
@@ -16,7 +12,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine.UI;
 using LansaRen.Cangkulan.Controller.HttpRequest;
 using LansaRen.Cangkulan.View.Multiplayer;
-using CangkulanServer.Exceptions;
 
 namespace LansaRen.Cangkulan.Controller.Multiplayer
 {

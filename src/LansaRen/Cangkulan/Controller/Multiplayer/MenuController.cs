@@ -6,7 +6,7 @@ using LansaRen.Cangkulan.Model.Multiplayer;
 using LansaRen.Cangkulan.View;
 using LansaRen.Cangkulan.View.Multiplayer;
 using LansaRen.PHPServerConn.HttpRequest.User;
-using CangkulanServer.Game.Card;
+using static CangkulanServer.Game.Card;
 using Cangkulan.Controller;
 using CodeStage.AntiCheat.ObscuredTypes;
 using SellaVan.Core.Util;
@@ -114,7 +114,7 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
         private bool _isWatchReward;
         private bool _isRewardUpdated;
 
-        private NetworkController.NetworkState _prevState = NetworkController.NetworkState.None;
+        private NetworkController.NetworkState _prevState = NetworkController.NetworkState.Uninitialized;
 
         //game state data
         private int _myIndex = -2;
@@ -1409,7 +1409,7 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
         private IEnumerator UpdateCurrentRoomItem(int indexItem, ItemType type)
         {
             Debug.Log("UpdateCurrentRoomItem : " + indexItem + ", type : " + type.ToString());
-            if (type == ItemType.Sleeve)
+            if (type == ItemType.CardSleeve)
             {
                 GameManager.SelectedSleeve = indexItem;
             }
@@ -1646,7 +1646,7 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
                 _networkControllerClient.BuyBooster(cardEffect);
                 _buyBoosterViewer.SetBoosterButtonCanBeUsed(boosterIndex);
                 MyData.Instance.SetBuyBoosterStatus(boosterIndex, true);
-                CangkulanAnalytics.SendBuyBoosterAnalytics(((Booster)effectIndex).ToString());
+                CangkulanAnalytics.SendBuyBoosterAnalytics(((Booster)boosterIndex).ToString());
             }
             else
             {

@@ -1,0 +1,7 @@
+namespace LansaRen.PHPServerConn.Data
+{
+    public class PeriodData
+    {
+        public int Id;
+    }
+}

@@ -1,0 +1,4 @@
+namespace LansaRen.PHPServerConn.HttpRequest.Payment
+{
+    public delegate void OnInitPurchaseItemCompleteAction();
+}
