@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using CangkulanHost;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Starts the program as host does, in a data folder of the test's own, and stops it afterwards.</summary>
+	public abstract class TestGame : IDisposable
+	{
+		protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "cangkulan-test-" + Guid.NewGuid().ToString("N"));
+		protected Game Game;
+
+		protected Game Start()
+		{
+			Game = Game.Start(DataDir);
+			return Game;
+		}
+
+		/// <summary>Runs one host command; a reply from the host (unknown member, exception...) fails the test.</summary>
+		protected void Do(string command)
+		{
+			Assert.Equal("", Game.Execute(command));
+		}
+
+		protected string Print(string target)
+		{
+			return Game.Execute("print " + target);
+		}
+
+		protected bool RunUntil(Func<bool> condition, float seconds = 30)
+		{
+			return Engine.RunUntil(condition, seconds);
+		}
+
+		/// <summary>A first start through to MainMenu as a guest.</summary>
+		protected void StartAsGuest()
+		{
+			Start();
+			Do("run 3");
+			Do("call LoginManager.CloseFirstLoadinPanel");
+			Do("call LoginManager.LoginAsGuest");
+			Assert.True(RunUntil(() => UnityEngine.Application.loadedLevelName == "MainMenu"));
+			Do("run 1");
+		}
+
+		public virtual void Dispose()
+		{
+			if (Game != null)
+				Game.Stop();
+			Game = null;
+			try { Directory.Delete(DataDir, true); } catch (IOException) { }
+		}
+	}
+}
