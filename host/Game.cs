@@ -105,9 +105,10 @@ namespace CangkulanHost
 			if (type == null)
 				return error;
 			string name = target.Substring(target.LastIndexOf('.') + 1);
-			// Public overloads (what a button can be wired to) with this name and argument count;
-			// those taking an InputField come last.
-			IEnumerable<MethodInfo> methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+			// Overloads with this name and argument count (public ones, what a button can be wired to
+			// in a scene, before the handlers the code wires itself); those taking an InputField come last.
+			IEnumerable<MethodInfo> methods = type.GetMethods(Members)
+				.OrderBy(m => !m.IsPublic)
 				.Where(m => m.Name == name && m.GetParameters().Length == args.Count)
 				.OrderBy(m => m.GetParameters().Count(p => p.ParameterType == typeof(InputField)));
 			if (!methods.Any())
@@ -166,7 +167,8 @@ namespace CangkulanHost
 				return null;
 			}
 			string typeName = target.Substring(0, dot);
-			Type[] types = GameAssembly.GetTypes().Where(t => t.FullName == typeName || t.Name == typeName).ToArray();
+			Type[] types = GameAssembly.GetTypes().Concat(typeof(Component).Assembly.GetTypes())
+				.Where(t => t.FullName == typeName || t.Name == typeName).ToArray();
 			if (types.Length == 0)
 			{
 				error = "unknown type: " + typeName;

@@ -1,4 +1,4 @@
-// Stands in for the OneSignal push SDK (1.x API): keeps the handler and the subscription, and logs.
+// Stands in for the OneSignal push SDK (1.x API): keeps the handler and the subscription (on the device, as the SDK does), and logs.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,7 +8,7 @@ public class OneSignal
 
 	private static NotificationReceived _notificationReceived;
 
-	public static bool Subscribed { get; private set; } = true;
+	public static bool Subscribed { get { return PlayerPrefs.GetInt("OneSignal.Subscription", 1) == 1; } }
 
 	public static void Init(string appId, string googleProjectNumber, NotificationReceived inNotificationDelegate)
 	{
@@ -18,7 +18,8 @@ public class OneSignal
 
 	public static void SetSubscription(bool enable)
 	{
-		Subscribed = enable;
+		PlayerPrefs.SetInt("OneSignal.Subscription", enable ? 1 : 0);
+		PlayerPrefs.Save();
 		Debug.Log("OneSignal: subscription " + (enable ? "on" : "off"));
 	}
 }

@@ -157,7 +157,7 @@ namespace OnePF
 	}
 
 	// OriginalJson is the store's receipt: productId, purchaseToken, developerPayload, purchaseState 0 (bought).
-	// Signature is empty: the stand-in signs nothing; BillingStandIn.IsPaid(purchaseToken) is the only proof.
+	// Signature is a digest of OriginalJson, not a store signature: BillingStandIn.IsPaid(purchaseToken) is the only proof.
 	public class Purchase
 	{
 		public string Sku { get; private set; }
@@ -175,7 +175,7 @@ namespace OnePF
 			{
 				{ "productId", sku }, { "purchaseToken", token }, { "developerPayload", developerPayload }, { "purchaseState", 0 }
 			});
-			Signature = string.Empty;
+			Signature = Convert.ToBase64String(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(OriginalJson)));
 		}
 	}
 }

@@ -26,7 +26,7 @@ namespace StandInServers
         private readonly Store _store;
         private readonly Catalogue _catalogue;
         private readonly Dictionary<string, Func<NameValueCollection, object>> _paths;
-        private HttpListener _listener;
+        private HttpListener _listener, _devListener;
 
         private class Failure : Exception
         {
@@ -50,19 +50,34 @@ namespace StandInServers
             _listener = new HttpListener();
             _listener.Prefixes.Add("http://127.0.0.1:" + port + Root + "/");
             _listener.Start();
-            Task.Run(Listen);
+            HttpListener listener = _listener;
+            Task.Run(() => Listen(listener));
+            // LoginManager.SetServer(ip) names the back-end "http://<ip>:81/Cangkulan/index.php": answer there too, if port 81 is free.
+            _devListener = new HttpListener();
+            _devListener.Prefixes.Add("http://127.0.0.1:81" + Root + "/");
+            try
+            {
+                _devListener.Start();
+                HttpListener dev = _devListener;
+                Task.Run(() => Listen(dev));
+            }
+            catch (HttpListenerException e)
+            {
+                Console.Error.WriteLine("back-end stand-in: not on port 81: " + e.Message);
+                _devListener = null;
+            }
             return "http://127.0.0.1:" + port + Root;
         }
 
         public void Stop()
         {
             if (_listener != null) _listener.Close();
-            _listener = null;
+            if (_devListener != null) _devListener.Close();
+            _listener = _devListener = null;
         }
 
-        private async Task Listen()
+        private async Task Listen(HttpListener listener)
         {
-            HttpListener listener = _listener;
             while (listener.IsListening)
             {
                 HttpListenerContext context;

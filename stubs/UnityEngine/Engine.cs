@@ -20,7 +20,7 @@ namespace UnityEngine.StandIn
 		static readonly List<(MonoBehaviour owner, string method, double at)> invokes = new List<(MonoBehaviour, string, double)>();
 		static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
 		static List<Action> nextFrame = new List<Action>();
-		static readonly LoopContext context = new LoopContext();
+		static LoopContext context = new LoopContext();
 		static List<Component> building;
 		static int pendingLevel = -1;
 		static bool quit;
@@ -127,7 +127,8 @@ namespace UnityEngine.StandIn
 			invokes.Clear();
 			scenes.Clear();
 			lock (nextFrame) nextFrame.Clear();
-			context.Clear();
+			context = new LoopContext(); // a stopped game's requests still in flight finish on the old one
+			Install();
 			building = null;
 			pendingLevel = -1;
 			quit = false;
@@ -583,7 +584,6 @@ namespace UnityEngine.StandIn
 				done.Wait();
 			}
 			public override SynchronizationContext CreateCopy() => this;
-			public void Clear() { lock (queue) queue.Clear(); operations = 0; }
 			public void RunPending()
 			{
 				int n;

@@ -488,6 +488,8 @@ namespace Cangkulan.Controller
 						{(byte)Cangkulan.Photon.Enums.ParameterCode.Gem, MyActor.Gems},
 					}
 				},
+				// A lobby join made to rejoin a running game asks the server to put the player back.
+				{(byte)Cangkulan.Photon.Enums.ParameterCode.IsRequest, LansaRen.Cangkulan.Controller.Multiplayer.GameManager.IsRejoin},
 			}, true);
         }
 

@@ -17,6 +17,7 @@ namespace StandInServers
 	public partial class GameServer
 	{
 		public const int HandSize = 7, WinExp = 20, LoseExp = 10, LevelUpGems = 100;
+		public const float TurnTime = 25, ResyncDelay = 1;   // the client's 20 s turn display and its animations; a rejoiner's state load
 		const int FromPlayer = 0, FromDeck = 1, FromTable = 2;   // NetworkController.RecieveCardFrom
 
 		public class Game
@@ -31,16 +32,44 @@ namespace StandInServers
 			public Card.CardType Lead;
 			public int Turn, Played, Laps = 1, Round;     // Turn: index into Seats; a lap is one play per seat
 			public Actor LastEnded;                  // whose turn ended last
+			public float Deadline;                   // when the current player's turn runs out (simulated time)
+			public List<KeyValuePair<Actor, float>> Resyncs = new List<KeyValuePair<Actor, float>>();   // rejoiners waiting for their last turn end
 			public Card Choosing;                    // a booster led on an empty table, waiting for its type
 			public bool Exchanging;                  // an exchange booster waiting for its target
 			public readonly Random Random = new Random();
 			public Actor Current { get { return Seats[Turn]; } }
 		}
 
-		/// <summary>A seat the server plays itself: a bot, a player who left, or one still rejoining.</summary>
+		/// <summary>A seat the server plays at once: a bot or a player who left on purpose (a dropped player's turns run out).</summary>
 		static bool Auto(Actor a)
 		{
-			return a.User == null || a.Peer == null || !a.InGame;
+			return a.User == null || a.User.InGame != a.Room.Game;
+		}
+
+		/// <summary>The game's clock on the engine's simulated time: a turn that runs out is played for its player; rejoiners get their last turn end.</summary>
+		void Watch(Game g)
+		{
+			UnityEngine.StandIn.Engine.NextFrame(() =>
+			{
+				lock (store.Lock)
+				{
+					if (g.Over || g.Room.Game != g)
+						return;
+					float now = UnityEngine.Time.time;
+					foreach (var r in g.Resyncs.Where(r => r.Value <= now).ToList())
+					{
+						g.Resyncs.Remove(r);
+						Send(r.Key.Peer, OCR.TurnActor, Params(P.Actornr, (g.LastEnded ?? g.Current).Nr, P.FromJoker, false));
+						Send(r.Key.Peer, OCR.TurnActor, Params(P.Actornr, g.Current.Nr, P.FromJoker, true));
+					}
+					if (now >= g.Deadline)
+					{
+						BotStep(g);
+						RunBots(g);
+					}
+					Watch(g);
+				}
+			});
 		}
 
 		void GameRequest(Peer peer, byte code, Dictionary<byte, object> q)
@@ -185,13 +214,14 @@ namespace StandInServers
 			{
 				a.Hand.AddRange(g.Deck.Take(HandSize));
 				g.Deck.RemoveRange(0, HandSize);
-				if (a.Booster != 0 && a.User != null && a.User.Boosters.Remove(a.Booster))
-				{
-					var booster = new Card(BoosterIndex(a.Seat, a.Booster));
-					booster.SetEffect((Card.CardEffect)a.Booster);
-					a.Hand.Add(booster);
-				}
-				a.Booster = 0;
+				foreach (int effect in a.Boosters)
+					if (a.User != null && a.User.Boosters.Remove(effect))
+					{
+						var booster = new Card(BoosterIndex(a.Seat, effect));
+						booster.SetEffect((Card.CardEffect)effect);
+						a.Hand.Add(booster);
+					}
+				a.Boosters.Clear();
 			}
 			Card open = g.Deck.First(c => c.Number <= Card.CardNumber.Ten);
 			g.Deck.Remove(open);
@@ -205,6 +235,7 @@ namespace StandInServers
 			ToGame(g, OCR.OpenCard, TableParams(g));
 			StartTurn(g);
 			RunBots(g);
+			Watch(g);
 		}
 
 		// ---- sending to the seats in the game
@@ -259,6 +290,8 @@ namespace StandInServers
 		{
 			if (!start)
 				g.LastEnded = g.Current;
+			else
+				g.Deadline = UnityEngine.Time.time + TurnTime;
 			ToGame(g, OCR.TurnActor, Params(P.Actornr, g.Current.Nr, P.FromJoker, start));
 		}
 
@@ -346,22 +379,21 @@ namespace StandInServers
 				SendHand(g, a, FromPlayer);
 		}
 
-		/// <summary>Cangkul: one deck card; with the deck empty and nothing to play, the seat takes the table.</summary>
+		/// <summary>Cangkul: deck cards until one can be played (one hand update); with the deck empty and nothing to play, the seat takes the table.</summary>
 		void Draw(Game g)
 		{
 			Actor me = g.Current;
 			if (g.Deck.Count > 0)
 			{
-				me.Hand.Add(g.Deck[0]);
-				g.Deck.RemoveAt(0);
+				while (g.Deck.Count > 0 && !me.Hand.Any(c => Legal(g, c)))
+				{
+					me.Hand.Add(g.Deck[0]);
+					g.Deck.RemoveAt(0);
+				}
 				SendHand(g, me, FromDeck);
 			}
-			if (me.Hand.Any(c => Legal(g, c)))
-				return;
-			if (g.Deck.Count == 0)
+			if (!me.Hand.Any(c => Legal(g, c)))
 				TakeTable(g);
-			else
-				SendTurn(g, true);
 		}
 
 		void TakeTable(Game g)
@@ -459,9 +491,10 @@ namespace StandInServers
 			List<Card> normal = legal.Where(c => c.Effect == Card.CardEffect.None).ToList();
 			if (normal.Count > 0)
 			{
-				if (g.BotType == (int)BotType.TakeHighCard)
+				int type = me.User != null ? me.User.BotType : g.BotType;   // a player's own auto-play setting
+				if (type == (int)BotType.TakeHighCard)
 					Put(g, normal.OrderByDescending(c => c.Number).First());
-				else if (g.BotType == (int)BotType.TakeLowCard)
+				else if (type == (int)BotType.TakeLowCard)
 					Put(g, normal.OrderBy(c => c.Number).First());
 				else
 					Put(g, normal[g.Random.Next(normal.Count)]);
@@ -518,21 +551,21 @@ namespace StandInServers
 			{
 				if (a.InGame)
 				{
-					SendProfile(a.Peer, levelUps[a]);
+					a.LevelUpGems = levelUps[a];   // the new profile goes when the player leaves the result (the client adds the result itself first)
 					SendBoosters(a.Peer);
 				}
 				else
 					Error(a.Peer, ErrorCode.ClientTimeout);
 				a.User.InGame = null;
 			}
-			// back to the room: bots and players who left go (those keep the mark: told at their next lobby join), nobody is ready
+			// back to the room: bots and players who left go (those keep the mark: told at their next rejoin), nobody is ready;
+			// each player hears of it when it leaves the result (before, the client still shows the game and adds the result itself)
 			room.Actors.RemoveAll(a => a.Peer == null);
 			foreach (var a in room.Actors)
 			{
 				a.Ready = a.InGame = a.Rejoining = false;
 				a.Hand.Clear();
 			}
-			Event(room, EventCode.Leave);
 			RoomChanged(room);
 		}
 
@@ -571,8 +604,18 @@ namespace StandInServers
 				Error(peer, ErrorCode.InsufficientGem);
 				return;
 			}
+			SendResult(me);
 			Send(peer, OperationCode.RestartGame, Params());
+			Event(peer, EventCode.Leave, Params(P.ActornrList, ActorNumbers(room)));
 			CanStart(room);
+		}
+
+		/// <summary>The profile after a finished game, once the player leaves its result.</summary>
+		static void SendResult(Actor me)
+		{
+			if (me.LevelUpGems >= 0)
+				SendProfile(me.Peer, me.LevelUpGems);
+			me.LevelUpGems = -1;
 		}
 
 		// ---- leaving and rejoining
@@ -636,7 +679,8 @@ namespace StandInServers
 			Send(me.Peer, OCR.DeckCardCountResult, Params(P.DeckCount, g.Deck.Count));
 			Send(me.Peer, OperationCode.CurrentRound, Params(P.Round, g.Round));
 			Send(me.Peer, OCR.OpenCard, TableParams(g));
-			Send(me.Peer, OCR.TurnActor, Params(P.Actornr, (g.LastEnded ?? g.Current).Nr, P.FromJoker, false));
+			// the client rebuilds its table on a turn end that comes after it has taken in this state
+			g.Resyncs.Add(new KeyValuePair<Actor, float>(me, UnityEngine.Time.time + ResyncDelay));
 		}
 	}
 }

@@ -73,9 +73,10 @@ namespace StandInServers
 			public string Name;
 			public int Seat = -1;
 			public bool Ready;
-			public int Booster;      // CardEffect switched on for the next game, 0 = none
+			public List<int> Boosters = new List<int>();   // CardEffects switched on for the next game
 			public bool InGame;      // sent InGamePeer for the running game (after a rejoin: has the game state)
 			public bool Rejoining;   // back in its running game, waiting for the game state
+			public int LevelUpGems = -1;   // a finished game's profile still to send (the level-up gems), -1 none
 			public List<CangkulanServer.Game.Card> Hand = new List<CangkulanServer.Game.Card>();
 			public bool IsBot { get { return User == null; } }
 		}
@@ -198,7 +199,7 @@ namespace StandInServers
 			switch (code)
 			{
 				case (byte)OperationCode.JoinLobby:
-					JoinLobby(peer);
+					JoinLobby(peer, Get<bool>(q, P.IsRequest));
 					break;
 				case (byte)OperationCode.JoinGame:
 					Join(peer, Get<string>(q, KeyGameId), Get<Hashtable>(q, P.GameProperties), Get<int>(Get<Hashtable>(q, P.ActorProperties), P.SeatIndex, -1));
@@ -258,7 +259,9 @@ namespace StandInServers
 							Error(peer, ErrorCode.CantUseBooster);
 							break;
 						}
-						me.Booster = use ? effect : 0;
+						me.Boosters.Remove(effect);
+						if (use)
+							me.Boosters.Add(effect);
 						ToRoom(room, OperationCode.UseBooster, Params(P.Actornr, me.Nr, P.EffectBooster, effect, P.IsUsingBooster, use));
 					}
 					break;
@@ -333,9 +336,10 @@ namespace StandInServers
 			Send(peer, OperationCode.GetID, answer);
 		}
 
-		void JoinLobby(Peer peer)
+		/// <summary>A lobby join; one asking to rejoin (IsRequest) goes back into the user's running game.</summary>
+		void JoinLobby(Peer peer, bool rejoin)
 		{
-			if (Rejoin(peer))
+			if (rejoin && Rejoin(peer))
 				return;
 			if (peer.Actor != null)
 				Leave(peer);
@@ -386,7 +390,7 @@ namespace StandInServers
 				{ (byte)P.Level, u != null ? u.Level : 1 }, { (byte)P.SeatIndex, a.Seat }, { (byte)P.UserID, u != null ? u.Id : -1 },
 				{ (byte)P.FBID, u != null && u.FacebookId != null ? u.FacebookId : string.Empty }, { (byte)P.LoseCount, u != null ? u.Lose : 0 },
 				{ (byte)P.Exp, u != null ? u.Exp : 0 }, { (byte)P.WinCount, u != null ? u.Win : 0 }, { (byte)P.IsReady, a.Ready },
-				{ (byte)P.IsUsingBooster, a.Booster != 0 }, { (byte)P.CardSleeveID, u != null ? u.CardSleeveID : -1 },
+				{ (byte)P.IsUsingBooster, a.Boosters.Count > 0 }, { (byte)P.CardSleeveID, u != null ? u.CardSleeveID : -1 },
 				{ (byte)P.TableBackgroundID, u != null ? u.TableBackgroundID : -1 },
 			};
 		}
@@ -489,6 +493,7 @@ namespace StandInServers
 				LeaveGame(room, actor);
 				return;
 			}
+			SendResult(actor);
 			room.Actors.Remove(actor);
 			room.Actors.RemoveAll(a => a.IsBot);
 			Event(room, EventCode.Leave);
@@ -594,13 +599,14 @@ namespace StandInServers
 			User u = peer.User;
 			int price = effect >= 1 && effect <= 4 ? LansaRen.Cangkulan.Model.PriceManager.BoosterPrice[effect - 1] : 0;
 			if (price == 0 || u.Boosters.Contains(effect) || u.Gems < price)
-			{
 				Error(peer, price != 0 && u.Gems < price ? ErrorCode.InsufficientGem : ErrorCode.CantBuyBooster);
-				return;
+			else
+			{
+				u.Gems -= price;
+				u.Boosters.Add(effect);
 			}
-			u.Gems -= price;
-			u.Boosters.Add(effect);
 			SendBoosters(peer);
+			SendProfile(peer, 0);   // the client marks a booster bought before the answer: both set its gems and boosters right
 		}
 
 		static void SendBoosters(Peer peer)

@@ -66,7 +66,9 @@ namespace LansaRen.Cangkulan.Controller
     //ads
     private bool _isAdLoaded;
     private bool _isRestartGame;
-    private bool _hasConnected;
+    // Static so that a game dealt again by PlayAgain (a reload, already disconnected) still
+    // reconnects on leaving; cleared once used.
+    private static bool _hasConnected;
 
     [SerializeField]
     private Texture2D[] _profilePictures;
@@ -473,6 +475,14 @@ namespace LansaRen.Cangkulan.Controller
 
     public void PutCard( int indexCard )
     {
+      // Only a card the hand lets seat 0 drag in its own turn is taken: any card on an empty table,
+      // else the play type or a booster (the rule of AttachActionToCard).
+      List<Card> cards = PlayerModels[0].Cards;
+      if ( !IsOwner() || Flow.HasOwnerPutCard || indexCard < 0 || indexCard >= cards.Count ||
+        !(PlayAreaModel.IsPlayAreaEmpty() || cards[indexCard].IsBooster || cards[indexCard].Type == PlayAreaModel.CurrentPlayType) )
+      {
+        return;
+      }
       IndexPutCard = indexCard;
       // The flow reads these flags. HasOwnerPutCard is set only when seat 0 acts.
       Flow.HasPutCard = true;
@@ -995,6 +1005,7 @@ namespace LansaRen.Cangkulan.Controller
       // directly.
       if ( _hasConnected )
       {
+        _hasConnected = false;
         LoginManager.Instance.ConnectCurrentSession();
       }
       else

@@ -559,6 +559,9 @@ namespace LansaRen.Cangkulan.Controller.HttpRequest
             _isInitializedInAppPurchase = true;
             // check item list
             _loadedTags = (int)Item.Background;
+            // Rebuilt from the start: the inventory query after a gem purchase calls back here again.
+            _backgroundList.Clear();
+            _sleeveCardList.Clear();
             CheckShopItemListInitialization();
         }
 
