@@ -5,6 +5,7 @@ using LansaRen.Cangkulan.Model;
 using UnityEngine.StandIn;
 using Xunit;
 using GM = LansaRen.Cangkulan.Controller.Multiplayer.GameManager;
+using MC = LansaRen.Cangkulan.Controller.Multiplayer.MenuController;
 
 namespace Tests
 {
@@ -13,7 +14,10 @@ namespace Tests
 	{
 		static T F<T>(object o, string name)
 		{
-			return (T)o.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(o);
+			System.Type t = o.GetType();
+			while (t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static) == null)
+				t = t.BaseType;
+			return (T)t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(o);
 		}
 
 		GM Gm { get { return Engine.Find<GM>(); } }
@@ -23,6 +27,16 @@ namespace Tests
 		StandInServers.User Me { get { return Game.Store.Users[0]; } }
 		string Scene { get { return UnityEngine.Application.loadedLevelName; } }
 
+		/// <summary>Statics outlive a test's engine: a test that ends mid-way must not leave a rejoin, restart or level-up behind.</summary>
+		public override void Dispose()
+		{
+			MC.IsRestartGame = false;
+			GM.IsRejoin = GM.IsLevelup = false;
+			base.Dispose();
+		}
+
+		T Shown<T>(string field) where T : UnityEngine.Component { return Engine.Find<T>() == null ? null : F<UnityEngine.GameObject>(Engine.Find<T>(), field).activeSelf ? Engine.Find<T>() : null; }
+
 		bool CanPlay(Card c)
 		{
 			return c.IsBooster || Gm.IsPlayAreaEmpty || c.Type == Gm.CurrentPlayType;
@@ -31,7 +45,7 @@ namespace Tests
 		/// <summary>The guest's own room, boosters bought and switched on, started: waits for the first turn.</summary>
 		void StartOnline(params int[] boosters)
 		{
-			LansaRen.Cangkulan.Controller.Multiplayer.MenuController.IsRestartGame = false;   // statics outlive a test's engine
+			Engine.Seed(7);   // the deal and the bots' plays
 			StartAsGuest();
 			lock (Game.Store.Lock)
 				Me.Gems += 30000;
@@ -54,8 +68,8 @@ namespace Tests
 		void Move(bool booster)
 		{
 			List<Card> hand = Hand;
-			int i = booster != null ? hand.FindIndex(c => c.IsBooster && c.Type == CardType.Wild) : -1;
-			if (booster != null && i < 0)
+			int i = booster ? hand.FindIndex(c => c.IsBooster && c.Type == CardType.Wild) : -1;
+			if (booster && i < 0)
 				i = hand.FindIndex(c => c.IsBooster);
 			if (i < 0)
 				i = hand.FindIndex(c => !c.IsBooster && CanPlay(c));
@@ -105,7 +119,7 @@ namespace Tests
 			Assert.Equal(gems == Me.Gems ? gems : Me.Gems, MyData.Instance.Gem);
 			Assert.NotEqual(gems, Me.Gems);
 			Do("call GameManager.RestartGame");
-			Assert.True(RunUntil(() => Scene == "MainMenu" && MyData.Instance.Exp == Me.Exp && Me.Exp > 0, 10));
+			Assert.True(RunUntil(() => Scene == "MainMenu" && !MC.IsRestartGame && MyData.Instance.Exp == Me.Exp && Me.Exp > 0, 10));
 			Assert.Equal(Me.Level, MyData.Instance.Level);
 		}
 
@@ -142,6 +156,104 @@ namespace Tests
 		{
 			StartOnline();
 			Assert.True(RunUntil(() => Done, 1500));
+		}
+
+		[Fact]
+		public void ExitGameAsksFirstAndLeavingGivesTheSeatToTheServer()
+		{
+			StartOnline();
+			StandInServers.GameServer.Game g = Me.InGame;
+			Do("call GameManager.ExitGame");
+			Assert.NotNull(Shown<GM>("_warningLeaveGameNotification"));
+			Do("call GameManager.CancelExitGame");
+			Do("run 1");
+			Assert.Null(Shown<GM>("_warningLeaveGameNotification"));
+			Assert.Equal("MultiPlayer", Scene);
+			Do("call GameManager.ExitGame");
+			Do("call GameManager.AcceptExitGame");
+			Assert.True(RunUntil(() => Scene == "MainMenu", 10));
+			Assert.True(g.Over);   // nobody is left to wait for: the server plays all seats to the end at once
+			Assert.True(RunUntil(() => MyData.Instance.Gem == Me.Gems, 2));
+			Assert.Equal(0, UnityEngine.PlayerPrefs.GetInt("InGame"));
+		}
+
+		/// <summary>Drops the connection mid-game: back in MainMenu, offered the rejoin.</summary>
+		StandInServers.GameServer.Game DropOut()
+		{
+			StartOnline();
+			StandInServers.GameServer.Game g = Me.InGame;
+			Do("call NetworkController.Disconnect");
+			Assert.True(RunUntil(() => Scene == "MainMenu" && Shown<MC>("_rejoinNotification") != null, 5));
+			return g;
+		}
+
+		[Fact]
+		public void CancelRejoinGivesTheGameUp()
+		{
+			StandInServers.GameServer.Game g = DropOut();
+			Do("call MenuController.CancelRejoin");
+			Assert.True(RunUntil(() => g.Over, 3));   // the seat no longer waits for its player's turns to run out
+			Assert.Null(Me.InGame);
+			Assert.Equal("MainMenu", Scene);
+			Assert.True(RunUntil(() => MyData.Instance.Gem == Me.Gems, 2));
+		}
+
+		[Fact]
+		public void ARejoinIntoAGameThatEndedWhileAwayIsReported()
+		{
+			StandInServers.GameServer.Game g = DropOut();
+			Assert.True(RunUntil(() => g.Over, 1500));
+			Do("call MenuController.Rejoin");
+			Assert.True(RunUntil(() => F<UnityEngine.UI.Text>(Engine.Find<LansaRen.Cangkulan.Controller.Menu.WarningNotificationManager>(), "_warningMessage").text == "Rejoin gagal, game telah selesai", 5));
+			Assert.False(GM.IsRejoin);
+			Assert.Equal("MainMenu", Scene);
+		}
+
+		[Fact]
+		public void AGameThatEndsWhileTheRejoinerLoadsItIsReportedThere()
+		{
+			StandInServers.GameServer.Game g = DropOut();
+			Do("call MenuController.Rejoin");
+			Assert.True(RunUntil(() => Scene == "MultiPlayer", 5));
+			lock (Game.Store.Lock)
+				typeof(StandInServers.GameServer).GetMethod("Finish", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Game.GameServer, new object[] { g, g.Seats[1] });
+			Assert.True(RunUntil(() => Shown<GM>("_rejoinGameIsDonePanel") != null, 5));
+			Do("call GameManager.ConfirmGameIsDone");
+			Assert.True(RunUntil(() => Scene == "MainMenu", 5));
+			Assert.Equal(0, UnityEngine.PlayerPrefs.GetInt("InGame"));
+		}
+
+		[Fact]
+		public void ChatEmoticonAndQuickChatReachTheOtherSeats()
+		{
+			Engine.Seed(7);
+			StartAsGuest();
+			Do("call MenuController.JoinLobby");
+			Do("run 2");
+			Do("call MenuController.CreateRoom");
+			Do("run 2");
+			using (var other = new SecondPlayer(Game.ServerUrl))
+			{
+				other.JoinLobby();
+				other.Join("Guest");
+				Do("run 1");
+				other.Ready(true);
+				Do("run 1");
+				Do("call MenuController.StartGame");
+				Assert.NotNull(other.Await((byte)Cangkulan.Controller.NetworkPeer.OperationCodeResponse.StartGame));
+				other.Send(Cangkulan.Photon.Enums.OperationCode.InGamePeer, 241, true);
+				Assert.True(RunUntil(() => Gm != null && !F<bool>(Gm, "_isWaitingReady")));
+				var chat = Engine.Find<LansaRen.Cangkulan.Controller.ChatManager>();
+				chat.MessageField.text = "halo";
+				Do("call ChatManager.SendChat");
+				Engine.Find<LansaRen.Cangkulan.Controller.EmoticonManager>().SendEmoticonAction(2);
+				Engine.Find<LansaRen.Cangkulan.Controller.QuickChatManager>().SendQuickChatAction(1);
+				Do("run 0.2");
+				Assert.Equal(new[] { "halo", "2", "1" }, new[] { Cangkulan.Photon.Enums.OperationCode.Chat, Cangkulan.Photon.Enums.OperationCode.Emot, Cangkulan.Photon.Enums.OperationCode.QuickChat }
+					.Select(c => other.Last(c).Parameters[(byte)Cangkulan.Photon.Enums.ParameterCode.Messages].ToString()));
+				other.Chat("apa kabar");
+				Assert.True(RunUntil(() => Gm.PlayerChatView.Any(v => v.ChatPanel.activeSelf && v.chatText.text == "apa kabar"), 3));
+			}
 		}
 	}
 }

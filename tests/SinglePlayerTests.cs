@@ -17,11 +17,12 @@ namespace Tests
 	{
 		GameManager Gm => Engine.Find<GameManager>();
 		GameFlow Flow => Gm.Flow;
+		bool ResultShown => Field<GameObject>(Engine.Find<GameResultSingleplayerViewer>(), "_panel").activeSelf;
+		bool InMenu => Application.loadedLevelName == "MainMenu" && NetworkController.Instance.State == NetworkController.NetworkState.OnLobby;
 
 		static T Field<T>(object target, string name) =>
 			(T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
 
-		/// <summary>Guest login, then a single-player game dealt from the seeded deck.</summary>
 		void StartSingle(int seed)
 		{
 			StartAsGuest();
@@ -30,13 +31,12 @@ namespace Tests
 			Assert.True(RunUntil(() => Gm != null && Gm.PlayAreaModel != null && Gm.PlayAreaModel.FirstPlayDeck != null));
 		}
 
-		/// <summary>Runs until seat 0 may play (its own time running).</summary>
+		// Runs until seat 0 may play (its own time running).
 		bool OwnersTurn(float seconds = 120) => RunUntil(() => Gm.CurrentTurn == 0 && !Flow.HasOwnerPutCard && !Flow.IsWaitProcessDone
 			&& !Flow.IsDrawCard && Flow.CurrentTime > 0 && Flow.CurrentTime < 19.9f, seconds);
 
 		static Card C(CardType type, CardNumber number) => new Card(type, number);
 
-		/// <summary>Gives the seat these cards (the hand keeps its sort order).</summary>
 		void Arrange(int seat, params Card[] cards)
 		{
 			Gm.PlayerModels[seat].Cards.Clear();
@@ -49,6 +49,19 @@ namespace Tests
 			Assert.True(OwnersTurn());
 			Do("call GameManager.PutCard " + Gm.PlayerModels[0].Cards.IndexOf(card));
 			Assert.True(RunUntil(() => !Gm.PlayerModels[0].Cards.Contains(card), 5));
+		}
+
+		DragCardHandler[] Handlers => ((PlayerCardsViewer)Gm.PlayerCardView[0]).Cards.Select(o => o.GetComponent<DragCardHandler>()).ToArray();
+
+		DragCardHandler HandlerOf(Card card) => Handlers.Single(h => h != null && h.enabled && h.IndexObject == Gm.PlayerModels[0].Cards.IndexOf(card));
+
+		// By hand: drags the card dy px up (onto the table) or down.
+		static void Drag(DragCardHandler drag, float dy)
+		{
+			drag.OnBeginDrag(null);
+			Input.mousePosition = drag.StartPosition + new Vector3(0, dy, 0);
+			drag.OnDrag(null);
+			drag.OnEndDrag(null);
 		}
 
 		void ChooseType(CardType type)
@@ -69,22 +82,23 @@ namespace Tests
 			Assert.False(open.IsBooster);
 			Assert.Equal(open.Type, Gm.PlayAreaModel.CurrentPlayType);
 
+			// By hand: only a card of the lead suit or a booster has its drag handler enabled.
 			Assert.True(OwnersTurn());
-			int forbidden = Gm.PlayerModels[0].Cards.FindIndex(c => !c.IsBooster && c.Type != open.Type);
-			int legal = Gm.PlayerModels[0].Cards.FindIndex(c => c.IsBooster || c.Type == open.Type);
-			Assert.True(forbidden >= 0 && legal >= 0);
-			Card chosen = Gm.PlayerModels[0].Cards[legal];
-			Do("call GameManager.PutCard " + forbidden);
+			var hand = Gm.PlayerModels[0].Cards;
+			Assert.Equal(hand.Select(c => c.IsBooster || c.Type == open.Type), Handlers.Select(h => h.enabled));
+			Assert.Contains(false, Handlers.Select(h => h.enabled));
+			Card chosen = hand.First(c => c.IsBooster || c.Type == open.Type);
+			DragCardHandler drag = HandlerOf(chosen);
+			Drag(drag, -200);   // a drop below the start only puts the card back
 			Do("run 1");
-			Assert.Equal(7, Gm.PlayerModels[0].Cards.Count);
-			Do("call GameManager.PutCard " + legal);
-			Do("run 1");
-			Assert.Equal(6, Gm.PlayerModels[0].Cards.Count);
+			Assert.Equal(7, hand.Count);
+			Assert.Equal(drag.StartPosition, drag.transform.position);
+			Drag(drag, 200);
+			Assert.True(RunUntil(() => hand.Count == 6, 5));
 			Assert.Same(chosen, Gm.PlayAreaModel.PlayDeck[0].Single());
 
 			// Left alone from here: seat 0 plays itself when its 20 s run out.
-			GameObject panel = Field<GameObject>(Engine.Find<GameResultSingleplayerViewer>(), "_panel");
-			Assert.True(RunUntil(() => panel.activeSelf, 3000));
+			Assert.True(RunUntil(() => ResultShown, 3000));
 			Player winner = Gm.PlayerModels[Gm.CurrentTurn];
 			Assert.Empty(winner.Cards);
 			var view = Engine.Find<GameResultSingleplayerViewer>();
@@ -109,14 +123,14 @@ namespace Tests
 			Gm.DeckModel.GameDeck.Clear();
 			deck.ForEach(Gm.DeckModel.AddCard);
 
-			// Round 1: the wild beats the lead type, so seat 0 leads round 2 with the other wild and picks the type.
+			// The wild wins round 1; seat 0 leads round 2 with the other wild.
 			Play(wild);
 			Assert.True(RunUntil(() => Gm.Round == 1));
 			Assert.Equal(0, Gm.Winner);
 			Play(wild2);
 			ChooseType(CardType.Diamond);
 
-			// AddRound: one more lap, seat 0 plays again before the table is cleared.
+			// AddRound: one more lap before the table is cleared.
 			Play(addRound);
 			ChooseType(CardType.Diamond);
 			Assert.True(OwnersTurn());
@@ -161,12 +175,10 @@ namespace Tests
 			Gm.DeckModel.GameDeck.Clear();
 			deck.ForEach(Gm.DeckModel.AddCard);
 
-			// No card of the lead suit: nothing may be put, the Cangkul button draws until one comes.
+			// No card of the lead suit: none can be dragged; Cangkul draws until one comes.
 			Assert.True(OwnersTurn());
 			Assert.True(Gm.DrawButton.activeSelf);
-			Do("call GameManager.PutCard 0");
-			Do("run 0.5");
-			Assert.False(Flow.HasPutCard);
+			Assert.All(Handlers, h => Assert.False(h.enabled));
 			Do("call GameManager.DrawCardFromDeck");
 			var view = (PlayerCardsViewer)Gm.PlayerCardView[0];
 			Assert.True(RunUntil(() => view.IsGrouping, 10));
@@ -176,7 +188,9 @@ namespace Tests
 			Do("call GameManager.CreateViewGroupingCard " + (int)other[0]);
 			Assert.Equal(3 + 5, view.Cards.Count);   // the lead and two suits grouped, five cards open
 			Assert.Equal((int)other[0], Gm.GVManager.LastNotGroupingIndex);
-			Do("call GameManager.PutCard " + Gm.PlayerModels[0].Cards.IndexOf(match));
+			Assert.All(Handlers, h => Assert.False(h != null && h.enabled));   // the open suit is not the lead
+			Do("call GameManager.CreateViewGroupingCard " + (int)lead);
+			Drag(HandlerOf(match), 200);
 			Assert.True(RunUntil(() => Gm.PlayAreaModel.PlayDeck[0].Contains(match), 5));
 		}
 
@@ -191,21 +205,21 @@ namespace Tests
 			Assert.False(warning.activeSelf);
 
 			GameManager first = Gm;
-			Assert.True(RunUntil(() => Field<GameObject>(Engine.Find<GameResultSingleplayerViewer>(), "_panel").activeSelf, 3000));
+			Assert.True(RunUntil(() => ResultShown, 3000));
 			Do("call GameManager.PlayAgain");
 			Assert.True(RunUntil(() => Gm != null && Gm != first && Gm.PlayAreaModel != null && Gm.PlayAreaModel.FirstPlayDeck != null, 10));
 			Assert.All(Gm.PlayerModels, p => Assert.Equal(7, p.Cards.Count));
 
-			Assert.True(RunUntil(() => Field<GameObject>(Engine.Find<GameResultSingleplayerViewer>(), "_panel").activeSelf, 3000));
+			Assert.True(RunUntil(() => ResultShown, 3000));
 			Do("call GameManager.ExitEndGame");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu" && NetworkController.Instance.State == NetworkController.NetworkState.OnLobby, 20));
+			Assert.True(RunUntil(() => InMenu, 20));
 
 			Do("call MenuController.StartSingleGame");
 			Assert.True(RunUntil(() => Gm != null, 10));
 			Do("run 2");
 			Do("call GameManager.ExitGame");
 			Do("call GameManager.AcceptExitGame");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu" && NetworkController.Instance.State == NetworkController.NetworkState.OnLobby, 20));
+			Assert.True(RunUntil(() => InMenu, 20));
 		}
 
 		[Fact]
@@ -219,7 +233,7 @@ namespace Tests
 			Assert.Equal(Gm.DeckView.CardDeck.Select(card => card.GetComponent<Image>()), backs);
 			Assert.All(backs, image => Assert.Equal("card-back", image.sprite.name));
 
-			// The game puts the selected sleeve on them; then none shows the card back any more.
+			// The game puts the selected sleeve on them; then none shows the card back.
 			Assert.True(RunUntil(() => Gm.PlayAreaModel != null, 10));
 			Assert.All(backs, image => Assert.Same(Gm.Factory.SleeveCard, image.sprite));
 			Do("call SleeveViewer.GetAllSleve");

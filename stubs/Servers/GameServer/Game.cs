@@ -36,7 +36,7 @@ namespace StandInServers
 			public List<KeyValuePair<Actor, float>> Resyncs = new List<KeyValuePair<Actor, float>>();   // rejoiners waiting for their last turn end
 			public Card Choosing;                    // a booster led on an empty table, waiting for its type
 			public bool Exchanging;                  // an exchange booster waiting for its target
-			public readonly Random Random = new Random();
+			public readonly Random Random = new Random(UnityEngine.Random.Range(0, int.MaxValue));   // Engine.Seed fixes the deal
 			public Actor Current { get { return Seats[Turn]; } }
 		}
 
@@ -401,10 +401,11 @@ namespace StandInServers
 			Actor me = g.Current;
 			foreach (var c in g.Table)
 				c.Type = c.OriginalType;
+			Actor winner = g.Table.Any(c => c.ActorNumber != 0) ? RoundWinner(g) : me;   // the highest card played leads next (the single-player rule)
 			me.Hand.AddRange(g.Table);
 			g.Table.Clear();
 			SendHand(g, me, FromTable);
-			EndRound(g, me, true);
+			EndRound(g, winner, true);
 		}
 
 		void EndTurn(Game g)
@@ -547,6 +548,12 @@ namespace StandInServers
 				{ (byte)P.WinnerActor, winner.Nr }, { (byte)P.TeamWinStrike, winner.User != null ? winner.User.WinStreak : 0 }, { (byte)P.Actors, actors },
 			};
 			ToGame(g, OCR.GameHasFinish, Params(P.Result, result));
+			foreach (var a in g.Seats.Where(a => a.Peer == null && a.User != null))
+			{
+				Peer online = peers.FirstOrDefault(p => p.User == a.User && p.Actor == null);   // left on purpose, still online: its new profile
+				if (online != null)
+					SendProfile(online, levelUps[a]);
+			}
 			foreach (var a in g.Seats.Where(a => a.Peer != null))
 			{
 				if (a.InGame)
@@ -635,23 +642,25 @@ namespace StandInServers
 		}
 
 		/// <summary>
-		/// A lobby join of a user whose game still runs puts it back into its seat (then InGamePeer, Join event,
-		/// the actor properties and the game state follow); a game that ended meanwhile is reported as over.
+		/// A lobby join asking to rejoin (IsRequest) puts a user whose game still runs back into its seat (then InGamePeer,
+		/// Join event, the actor properties and the game state follow); a game that ended meanwhile is reported as over.
+		/// Any other lobby join gives the running game up (CancelRejoin): the server plays the seat from now on.
 		/// </summary>
-		bool Rejoin(Peer peer)
+		bool Rejoin(Peer peer, bool rejoin)
 		{
 			Game g = peer.User.InGame;
-			if (g == null)
-				return false;
-			if (g.Over)
-			{
-				peer.User.InGame = null;
-				Error(peer, ErrorCode.ClientTimeout);
-				return false;
-			}
-			Actor actor = g.Seats.FirstOrDefault(a => a.User == peer.User && a.Peer == null);
+			Actor actor = g == null ? null : g.Seats.FirstOrDefault(a => a.User == peer.User && a.Peer == null);
 			if (actor == null)
 				return false;
+			if (g.Over || !rejoin)
+			{
+				peer.User.InGame = null;
+				if (!rejoin)
+					RunBots(g);
+				else
+					Error(peer, ErrorCode.ClientTimeout);
+				return false;
+			}
 			if (peer.Actor != null)
 				Leave(peer);
 			actor.Peer = peer;

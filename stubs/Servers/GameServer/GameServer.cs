@@ -336,10 +336,10 @@ namespace StandInServers
 			Send(peer, OperationCode.GetID, answer);
 		}
 
-		/// <summary>A lobby join; one asking to rejoin (IsRequest) goes back into the user's running game.</summary>
+		/// <summary>A lobby join; one asking to rejoin (IsRequest) goes back into the user's running game, any other gives it up.</summary>
 		void JoinLobby(Peer peer, bool rejoin)
 		{
-			if (rejoin && Rejoin(peer))
+			if (Rejoin(peer, rejoin))
 				return;
 			if (peer.Actor != null)
 				Leave(peer);

@@ -475,14 +475,6 @@ namespace LansaRen.Cangkulan.Controller
 
     public void PutCard( int indexCard )
     {
-      // Only a card the hand lets seat 0 drag in its own turn is taken: any card on an empty table,
-      // else the play type or a booster (the rule of AttachActionToCard).
-      List<Card> cards = PlayerModels[0].Cards;
-      if ( !IsOwner() || Flow.HasOwnerPutCard || indexCard < 0 || indexCard >= cards.Count ||
-        !(PlayAreaModel.IsPlayAreaEmpty() || cards[indexCard].IsBooster || cards[indexCard].Type == PlayAreaModel.CurrentPlayType) )
-      {
-        return;
-      }
       IndexPutCard = indexCard;
       // The flow reads these flags. HasOwnerPutCard is set only when seat 0 acts.
       Flow.HasPutCard = true;
