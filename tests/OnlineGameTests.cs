@@ -218,9 +218,12 @@ namespace Tests
 			lock (Game.Store.Lock)
 				typeof(StandInServers.GameServer).GetMethod("Finish", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Game.GameServer, new object[] { g, g.Seats[1] });
 			Assert.True(RunUntil(() => Shown<GM>("_rejoinGameIsDonePanel") != null, 5));
+			Do("run 2");   // the interstitial has loaded: confirming goes to MainMenu without a word to the server
 			Do("call GameManager.ConfirmGameIsDone");
 			Assert.True(RunUntil(() => Scene == "MainMenu", 5));
 			Assert.Equal(0, UnityEngine.PlayerPrefs.GetInt("InGame"));
+			Assert.DoesNotContain(g.Room.Actors, a => a.User == Me);   // the server no longer holds the seat
+			Assert.True(RunUntil(() => MyData.Instance.Gem == Me.Gems, 2));
 		}
 
 		[Fact]

@@ -548,21 +548,24 @@ namespace StandInServers
 				{ (byte)P.WinnerActor, winner.Nr }, { (byte)P.TeamWinStrike, winner.User != null ? winner.User.WinStreak : 0 }, { (byte)P.Actors, actors },
 			};
 			ToGame(g, OCR.GameHasFinish, Params(P.Result, result));
+			foreach (var a in g.Seats.Where(a => a.Peer != null && !a.InGame))
+			{
+				// a rejoiner still without the game state hears it is over and is out of the room: its ConfirmGameIsDone may go to MainMenu without a word
+				Error(a.Peer, ErrorCode.ClientTimeout);
+				a.User.InGame = null;
+				a.Peer.Actor = null;
+				a.Peer = null;
+			}
 			foreach (var a in g.Seats.Where(a => a.Peer == null && a.User != null))
 			{
-				Peer online = peers.FirstOrDefault(p => p.User == a.User && p.Actor == null);   // left on purpose, still online: its new profile
+				Peer online = peers.FirstOrDefault(p => p.User == a.User && p.Actor == null);   // left on purpose or rejoining, still online: its new profile
 				if (online != null)
 					SendProfile(online, levelUps[a]);
 			}
 			foreach (var a in g.Seats.Where(a => a.Peer != null))
 			{
-				if (a.InGame)
-				{
-					a.LevelUpGems = levelUps[a];   // the new profile goes when the player leaves the result (the client adds the result itself first)
-					SendBoosters(a.Peer);
-				}
-				else
-					Error(a.Peer, ErrorCode.ClientTimeout);
+				a.LevelUpGems = levelUps[a];   // the new profile goes when the player leaves the result (the client adds the result itself first)
+				SendBoosters(a.Peer);
 				a.User.InGame = null;
 			}
 			// back to the room: bots and players who left go (those keep the mark: told at their next rejoin), nobody is ready;
