@@ -167,7 +167,8 @@ namespace CangkulanHost
 				return null;
 			}
 			string typeName = target.Substring(0, dot);
-			Type[] types = GameAssembly.GetTypes().Concat(typeof(Component).Assembly.GetTypes())
+			// Of the stand-ins, only the cheat detectors' hooks: a purchase is never recorded as paid from here.
+			Type[] types = GameAssembly.GetTypes().Concat(typeof(Component).Assembly.GetTypes().Where(t => t.Namespace == "CodeStage.AntiCheat.Detectors"))
 				.Where(t => t.FullName == typeName || t.Name == typeName).ToArray();
 			if (types.Length == 0)
 			{
