@@ -3,19 +3,11 @@ public class GP_GCM_RegistrationResult
 {
 	public bool isSuccess { get; private set; }
 	public string RegistrationDeviceId { get; private set; }
-
-	public GP_GCM_RegistrationResult(string registrationDeviceId)
-	{
-		isSuccess = !string.IsNullOrEmpty(registrationDeviceId);
-		RegistrationDeviceId = registrationDeviceId;
-	}
 }
 
 public class IOSNotificationDeviceToken
 {
 	public string tokenString { get; private set; }
-
-	public IOSNotificationDeviceToken(string token) { tokenString = token; }
 }
 
 public class GooglePurchaseTemplate { }

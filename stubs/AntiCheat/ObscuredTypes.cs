@@ -12,10 +12,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredInt(int value) { return new ObscuredInt(value); }
 		public static implicit operator int(ObscuredInt value) { return value._value; }
-		public static ObscuredInt operator ++(ObscuredInt value) { return new ObscuredInt(value._value + 1); }
-		public static ObscuredInt operator --(ObscuredInt value) { return new ObscuredInt(value._value - 1); }
-		public static bool operator ==(ObscuredInt a, ObscuredInt b) { return a._value == b._value; }
-		public static bool operator !=(ObscuredInt a, ObscuredInt b) { return a._value != b._value; }
 
 		public bool Equals(ObscuredInt other) { return _value == other._value; }
 		public override bool Equals(object obj) { return obj is ObscuredInt && Equals((ObscuredInt)obj); }
@@ -31,7 +27,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		private ObscuredBool(bool value) { _value = value; }
 
 		public static implicit operator ObscuredBool(bool value) { return new ObscuredBool(value); }
-		public static implicit operator bool(ObscuredBool value) { return value._value; }
 
 		public bool Equals(ObscuredBool other) { return _value == other._value; }
 		public override bool Equals(object obj) { return obj is ObscuredBool && Equals((ObscuredBool)obj); }
@@ -50,8 +45,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredString(string value) { return value == null ? null : new ObscuredString(value); }
 		public static implicit operator string(ObscuredString value) { return (object)value == null ? null : value._value; }
-		public static bool operator ==(ObscuredString a, ObscuredString b) { return (string)a == (string)b; }
-		public static bool operator !=(ObscuredString a, ObscuredString b) { return (string)a != (string)b; }
 
 		public bool Equals(ObscuredString other) { return (object)other != null && _value == other._value; }
 		public override bool Equals(object obj) { return Equals(obj as ObscuredString); }

@@ -154,18 +154,6 @@ namespace ExitGames.Client.Photon
 
 		public LitePeer(IPhotonPeerListener listener, ConnectionProtocol protocolType) : base(listener, protocolType) { }
 
-		public virtual bool OpJoin(string gameName, Hashtable gameProperties, Hashtable actorProperties, bool broadcastActorProperties)
-		{
-			var parameters = new Dictionary<byte, object> { { KeyGameId, gameName } };
-			if (gameProperties != null)
-				parameters[KeyGameProperties] = gameProperties;
-			if (actorProperties != null)
-				parameters[KeyActorProperties] = actorProperties;
-			if (broadcastActorProperties)
-				parameters[KeyBroadcast] = true;
-			return OpCustom(OpJoinCode, parameters, true);
-		}
-
 		public virtual bool OpLeave()
 		{
 			return OpCustom(OpLeaveCode, new Dictionary<byte, object>(), true);

@@ -9,19 +9,16 @@ namespace UnityEngine.Advertisements
 	public class ShowOptions
 	{
 		public Action<ShowResult> resultCallback { get; set; }
-		public string gamerSid { get; set; }
 	}
 
 	public static class Advertisement
 	{
 		static int initFrame = -1;
 		internal static void Reset() { initFrame = -1; }
-		public static bool isInitialized => initFrame >= 0;
 		public static void Initialize(string gameId, bool testMode)
 		{
 			if (initFrame < 0) initFrame = Time.frameCount;
 		}
-		public static bool IsReady() => IsReady(null);
 		public static bool IsReady(string placementId) => initFrame >= 0 && Time.frameCount > initFrame;
 		public static void Show(string placementId, ShowOptions options)
 		{

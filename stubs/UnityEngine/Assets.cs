@@ -1,6 +1,5 @@
 // Stands in for Unity's assets and media components (Sprite, Texture2D, AudioClip, AudioSource, Animator, Camera, Canvas).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using UnityEngine.StandIn;
@@ -86,54 +85,35 @@ namespace UnityEngine
 		int playFrame;
 		double playTime;
 		public float volume { get; set; } = 1;
-		public float pitch { get; set; } = 1;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public AudioClip clip { get; set; }
 		public bool isPlaying => playing && (loop || Time.frameCount == playFrame || Engine.now < playTime + (clip != null ? clip.length : 0));
 		public void Play() { playing = true; playFrame = Time.frameCount; playTime = Engine.now; }
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	public struct AnimatorStateInfo
 	{
 		internal string state;
 		internal bool settled;
-		public float normalizedTime => settled ? 1 : 0;
 		public float length => 1;
 		public bool IsName(string name) => settled || name == state;
-		public bool IsTag(string tag) => settled;
 	}
 
-	// Has no clips: a trigger or Play shows its state for the frame it happened in, then the
-	// animator is back at rest, where every state name matches and normalizedTime is 1.
+	// Has no clips: a trigger shows its state for the frame it happened in, then the
+	// animator is back at rest, where every state name matches.
 	public class Animator : Behaviour
 	{
-		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		string state;
 		int stateFrame = -1;
-		public float speed { get; set; } = 1;
 
 		void Enter(string name) { state = name; stateFrame = Time.frameCount; }
-		public void SetBool(string name, bool value) { parameters[name] = value; }
-		public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
-		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
-		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
-		public void SetTrigger(string name) { parameters[name] = true; Enter(name); }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
-		public void Play(string stateName) { Enter(stateName); }
-		public void Play(string stateName, int layer) { Enter(stateName); }
-		public void Play(string stateName, int layer, float normalizedTime) { Enter(stateName); }
+		public void SetBool(string name, bool value) { }
+		public void SetTrigger(string name) { Enter(name); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			bool settled = Time.frameCount > stateFrame;
-			if (settled && state != null) { parameters.Remove(state); state = null; }
+			if (settled) state = null;
 			return new AnimatorStateInfo { state = state, settled = settled };
 		}
 	}
@@ -151,7 +131,6 @@ namespace UnityEngine
 			}
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 position) => position;
-		public Vector3 WorldToScreenPoint(Vector3 position) => position;
 	}
 
 	public sealed class Canvas : Behaviour

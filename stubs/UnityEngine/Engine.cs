@@ -17,7 +17,6 @@ namespace UnityEngine.StandIn
 		internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
 		static readonly List<Coroutine> running = new List<Coroutine>();
 		static readonly List<(Object obj, double at)> destroys = new List<(Object, double)>();
-		static readonly List<(MonoBehaviour owner, string method, double at)> invokes = new List<(MonoBehaviour, string, double)>();
 		static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
 		static List<Action> nextFrame = new List<Action>();
 		static LoopContext context = new LoopContext();
@@ -74,12 +73,6 @@ namespace UnityEngine.StandIn
 				if (b.onState && !b.started && !b.destroyed) { b.started = true; Call(b, b.msgs.Start); }
 			foreach (var b in behaviours.ToArray())
 				if (b.onState && b.started && b.msgs.Update != null && !b.destroyed) Call(b, b.msgs.Update);
-			foreach (var inv in invokes.ToArray())
-				if (inv.at <= now + 1e-6 && invokes.Remove(inv) && !inv.owner.destroyed)
-				{
-					var m = FindMethod(inv.owner.GetType(), inv.method, 0);
-					if (m != null) Call(inv.owner, m);
-				}
 			List<Action> actions;
 			lock (nextFrame) { actions = nextFrame; nextFrame = new List<Action>(); }
 			foreach (var a in actions) Guard(a);
@@ -124,7 +117,6 @@ namespace UnityEngine.StandIn
 			behaviours.Clear();
 			running.Clear();
 			destroys.Clear();
-			invokes.Clear();
 			scenes.Clear();
 			lock (nextFrame) nextFrame.Clear();
 			context = new LoopContext(); // a stopped game's requests still in flight finish on the old one
@@ -245,7 +237,6 @@ namespace UnityEngine.StandIn
 				if (b is MonoBehaviour mb) StopCoroutines(mb, x => true);
 				if (b.awoken) Call(b, b.msgs.OnDestroy);
 				behaviours.Remove(b);
-				invokes.RemoveAll(i => i.owner == (object)b);
 			}
 			c.destroyed = true;
 		}
@@ -362,11 +353,6 @@ namespace UnityEngine.StandIn
 			foreach (var w in c.waiters)
 				if (!w.done && w.waitingFor == c) { w.waitingFor = null; Resume(w); }
 		}
-
-		// ---- Invoke ----
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time) { invokes.Add((owner, method, now + Math.Max(time, 0))); }
-		internal static void CancelInvoke(MonoBehaviour owner, string method) { invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method)); }
-		internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Exists(i => i.owner == (object)owner && i.method == method);
 
 		// ---- scene build: filling serializable fields ----
 		static readonly Dictionary<Type, FieldInfo[]> serialized = new Dictionary<Type, FieldInfo[]>();

@@ -10,10 +10,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime => Engine.Step;
-		public static float unscaledDeltaTime => Engine.Step;
 		public static float time => (float)Engine.now;
-		public static float unscaledTime => (float)Engine.now;
-		public static float realtimeSinceStartup => (float)Engine.now;
 		public static int frameCount => Engine.frameCount;
 	}
 
@@ -21,8 +18,6 @@ namespace UnityEngine
 	{
 		internal static System.Random rng = new System.Random();
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
-		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
-		public static float value => (float)rng.NextDouble();
 	}
 
 	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
@@ -32,7 +27,6 @@ namespace UnityEngine
 		// Settable here so a test can place the pointer (Unity's is read-only).
 		public static Vector3 mousePosition { get; set; }
 		public static bool GetKeyDown(KeyCode key) => false;
-		public static bool GetKey(KeyCode key) => false;
 	}
 
 	public static class PlayerPrefs
@@ -76,17 +70,10 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-
 	public static class Application
 	{
-		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static bool isEditor => false;
-		public static bool isMobilePlatform => true;
-		public static string version => "1.0";
 		public static int loadedLevel => Engine.loadedLevel;
 		public static string loadedLevelName => Engine.loadedLevelName;
-		public static void LoadLevel(int index) { Engine.RequestLoad(index); }
 		public static void LoadLevel(string name)
 		{
 			int index = Engine.SceneIndex(name);
@@ -112,7 +99,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 		internal static void Drop() { loaded.Clear(); }
 		public static Object Load(string path) => Load(path, typeof(GameObject));
-		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			var key = systemTypeInstance.FullName + ":" + path;
@@ -132,13 +118,11 @@ namespace UnityEngine
 		public static void LogError(object message) { Console.WriteLine("Error: " + Text(message)); }
 		public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception.ToString().Replace(Environment.NewLine, " | ")); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 	}
 
 	public class UnityException : Exception
 	{
-		public UnityException() { }
 		public UnityException(string message) : base(message) { }
 	}
 
@@ -146,9 +130,6 @@ namespace UnityEngine
 	public sealed class HideInInspector : Attribute { }
 	public abstract class PropertyAttribute : Attribute { }
 	public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
-	public class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-	public class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
-	public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
+	public class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height) { } }
 	public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-	public sealed class RequireComponent : Attribute { public RequireComponent(Type requiredComponent) { } }
 }

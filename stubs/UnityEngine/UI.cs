@@ -7,7 +7,6 @@ namespace UnityEngine.UI
 	public abstract class Graphic : MonoBehaviour
 	{
 		public Color color { get; set; } = Color.white;
-		public bool raycastTarget { get; set; } = true;
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
@@ -15,7 +14,6 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		public string text { get; set; } = "";
-		public int fontSize { get; set; } = 14;
 	}
 
 	public class Image : MaskableGraphic
@@ -76,7 +74,6 @@ namespace UnityEngine.UI
 		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 		public string text { get; set; } = "";
 		public ContentType contentType { get; set; }
-		public int characterLimit { get; set; }
 	}
 
 	public abstract class LayoutGroup : MonoBehaviour
@@ -87,6 +84,5 @@ namespace UnityEngine.UI
 	public class GridLayoutGroup : LayoutGroup
 	{
 		public Vector2 spacing { get; set; }
-		public Vector2 cellSize { get; set; } = new Vector2(100, 100);
 	}
 }
