@@ -7,8 +7,11 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using ExitGames.Client.Photon;
+using LansaRen.Cangkulan.Controller;
+using LansaRen.Cangkulan.View;
 using StandInServers;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
@@ -62,8 +65,14 @@ namespace CangkulanHost
 						return "";
 					case "call":
 						return words.Count < 2 ? "usage: call Type.Method args..." : Call(words[1], words.Skip(2).ToList());
+					case "tap":
+						return words.Count > 3 ? "usage: tap [Name [n]]" : Tap(words.Skip(1).ToList());
+					case "set":
+						return words.Count != 3 ? "usage: set Type.member[.member...] value" : Set(words[1], words[2]);
+					case "drag":
+						return words.Count > 2 ? "usage: drag [n]" : Drag(words.Skip(1).ToList());
 					case "print":
-						return words.Count != 2 ? "usage: print Type.member" : Print(words[1]);
+						return words.Count != 2 ? "usage: print Type.member[.member...]" : Print(words[1]);
 					case "quit":
 						Quit();
 						return "";
@@ -99,17 +108,18 @@ namespace CangkulanHost
 
 		string Call(string target, List<string> args)
 		{
-			string error;
+			int dot = target.LastIndexOf('.');
+			if (dot <= 0 || dot == target.Length - 1)
+				return "expected Type.Method: " + target;
 			object component;
-			Type type = Resolve(target, out component, out error);
+			Type type = Resolve(target.Substring(0, dot), out component);
 			if (type == null)
-				return error;
-			string name = target.Substring(target.LastIndexOf('.') + 1);
-			// Overloads with this name and argument count (public ones, what a button can be wired to
-			// in a scene, before the handlers the code wires itself); those taking an InputField come last.
-			IEnumerable<MethodInfo> methods = type.GetMethods(Members)
-				.OrderBy(m => !m.IsPublic)
-				.Where(m => m.Name == name && m.GetParameters().Length == args.Count)
+				return "unknown type: " + target.Substring(0, dot);
+			string name = target.Substring(dot + 1);
+			// Public methods only, what a button can be wired to in a scene (no property accessors);
+			// overloads taking an InputField come last.
+			IEnumerable<MethodInfo> methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+				.Where(m => !m.IsSpecialName && m.Name == name && m.GetParameters().Length == args.Count)
 				.OrderBy(m => m.GetParameters().Count(p => p.ParameterType == typeof(InputField)));
 			if (!methods.Any())
 				return "unknown method: " + target + " with " + args.Count + " argument(s)";
@@ -130,14 +140,134 @@ namespace CangkulanHost
 			return "bad arguments for " + target;
 		}
 
-		string Print(string target)
+		/// <summary>A tap on the n-th active Button of that name: what is wired to its onClick runs.
+		/// With no name, lists the buttons that can be tapped now.</summary>
+		static string Tap(List<string> args)
 		{
-			string error;
-			object component;
-			Type type = Resolve(target, out component, out error);
-			if (type == null)
+			Button[] buttons = UnityEngine.Object.FindObjectsOfType<Button>();
+			if (args.Count == 0)
+				return string.Join(Environment.NewLine, buttons.Where(b => b.enabled && b.interactable)
+					.Select(b => b.name + " " + buttons.Where(o => o.name == b.name).ToList().IndexOf(b) + ButtonText(b)));
+			int n = 0;
+			if (args.Count == 2 && !int.TryParse(args[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
+				return "usage: tap [Name [n]]";
+			Button button = buttons.Where(b => b.name == args[0]).ElementAtOrDefault(n);
+			if (button == null || !button.enabled)
+				return "no active button " + args[0] + " " + n;
+			if (!button.interactable)
+				return "not interactable: " + args[0] + " " + n;
+			button.onClick.Invoke();
+			return "";
+		}
+
+		static string ButtonText(Button button)
+		{
+			Text text = button.GetComponentInChildren<Text>();
+			return text == null ? "" : ": " + text.text;
+		}
+
+		/// <summary>Types into an InputField, moves a Slider or switches a Toggle; what is wired to its change runs.</summary>
+		static string Set(string path, string text)
+		{
+			object target;
+			string error = Follow(path, out target);
+			if (error != null)
 				return error;
-			string name = target.Substring(target.LastIndexOf('.') + 1);
+			Selectable selectable = target as Selectable;
+			if (selectable == null || !(selectable is InputField || selectable is Slider || selectable is Toggle))
+				return "not an input field, slider or toggle: " + path;
+			if (!selectable.gameObject.activeInHierarchy || !selectable.interactable)
+				return "not active or not interactable: " + path;
+			object value;
+			if (selectable is InputField)
+				((InputField)selectable).text = text;
+			else if (selectable is Slider && TryConvert(text, typeof(float), out value))
+				((Slider)selectable).value = (float)value;
+			else if (selectable is Toggle && TryConvert(text, typeof(bool), out value))
+				((Toggle)selectable).isOn = (bool)value;
+			else
+				return "bad value for " + path + ": " + text;
+			return "";
+		}
+
+		/// <summary>Drags the n-th card of the player's hand onto the table through its own DragCardHandler.
+		/// With no n, lists the hand: each card's picture and whether it can be dragged now.</summary>
+		static string Drag(List<string> args)
+		{
+			PlayerCardsViewer hand = Engine.Find<PlayerCardsViewer>();
+			if (hand == null)
+				return "no hand";
+			if (args.Count == 0)
+				return string.Join(Environment.NewLine, hand.Cards.Select((card, i) => i + " " + CardText(card)));
+			int n;
+			if (!int.TryParse(args[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out n) || n < 0 || n >= hand.Cards.Count)
+				return "no card " + args[0];
+			DragCardHandler drag = hand.Cards[n].GetComponent<DragCardHandler>();
+			if (drag == null || !drag.enabled)
+				return "card " + n + " can't be dragged now";
+			drag.OnBeginDrag(new PointerEventData());
+			Input.mousePosition = drag.StartPosition + new Vector3(0, 200, 0);
+			drag.OnDrag(new PointerEventData());
+			drag.OnEndDrag(new PointerEventData());
+			return "";
+		}
+
+		static string CardText(GameObject card)
+		{
+			Image image = card.GetComponent<Image>();
+			DragCardHandler drag = card.GetComponent<DragCardHandler>();
+			return (image == null || image.sprite == null ? card.name : image.sprite.name) + (drag != null && drag.enabled ? " (can be dragged)" : "");
+		}
+
+		static string Print(string path)
+		{
+			object value;
+			string error = Follow(path, out value);
+			return error ?? Format(value);
+		}
+
+		/// <summary>Follows Type.member[.member...]: the type (simple or full name) and its active component,
+		/// then each field or property in turn; a number picks an item of a list.</summary>
+		static string Follow(string path, out object value)
+		{
+			value = null;
+			string[] parts = path.Split('.');
+			Type type = null;
+			int first = 1;
+			for (; first < parts.Length; first++)
+				if ((type = Resolve(string.Join(".", parts, 0, first), out value)) != null)
+					break;
+			if (type == null)
+				return parts.Length < 2 ? "expected Type.member: " + path : "unknown type: " + path;
+			for (int i = first; i < parts.Length; i++)
+			{
+				int index;
+				IList list = value as IList;
+				if (list != null && int.TryParse(parts[i], out index))
+				{
+					if (index < 0 || index >= list.Count)
+						return "no item " + index + " in " + string.Join(".", parts, 0, i);
+					value = list[index];
+				}
+				else
+				{
+					string error = Member(i == first ? type : null, ref value, parts[i]);
+					if (error != null)
+						return error + ": " + string.Join(".", parts, 0, i + 1);
+				}
+			}
+			return null;
+		}
+
+		/// <summary>Reads a field or property of the value (or, with a type and no value, a static one).</summary>
+		static string Member(Type type, ref object value, string name)
+		{
+			if (type == null)
+			{
+				if (value == null || (value is UnityEngine.Object && (UnityEngine.Object)value == null))
+					return "null";
+				type = value.GetType();
+			}
 			for (Type t = type; t != null; t = t.BaseType)
 			{
 				FieldInfo field = t.GetField(name, Members | BindingFlags.DeclaredOnly);
@@ -145,36 +275,25 @@ namespace CangkulanHost
 				if (field == null && property == null)
 					continue;
 				bool isStatic = field != null ? field.IsStatic : property.GetGetMethod(true).IsStatic;
-				if (!isStatic && component == null)
+				if (!isStatic && value == null)
 					return "no active " + type.Name;
-				object owner = isStatic ? null : component;
-				return Format(field != null ? field.GetValue(owner) : property.GetValue(owner));
-			}
-			return "unknown member: " + target;
-		}
-
-		/// <summary>Finds the game type named before the last dot (simple or full name) and, for a
-		/// component type, its active component in the scene (a name shared by several types picks
-		/// the one that has an active component).</summary>
-		static Type Resolve(string target, out object component, out string error)
-		{
-			component = null;
-			error = null;
-			int dot = target.LastIndexOf('.');
-			if (dot <= 0 || dot == target.Length - 1)
-			{
-				error = "expected Type.member: " + target;
+				object owner = isStatic ? null : value;
+				value = field != null ? field.GetValue(owner) : property.GetValue(owner);
 				return null;
 			}
-			string typeName = target.Substring(0, dot);
+			return "unknown member";
+		}
+
+		/// <summary>Finds the game type of that name (simple or full) and, for a component type, its active
+		/// component in the scene (a name shared by several types picks the one that has an active component).</summary>
+		static Type Resolve(string typeName, out object component)
+		{
+			component = null;
 			// Of the stand-ins, only the cheat detectors' hooks: a purchase is never recorded as paid from here.
 			Type[] types = GameAssembly.GetTypes().Concat(typeof(Component).Assembly.GetTypes().Where(t => t.Namespace == "CodeStage.AntiCheat.Detectors"))
 				.Where(t => t.FullName == typeName || t.Name == typeName).ToArray();
 			if (types.Length == 0)
-			{
-				error = "unknown type: " + typeName;
 				return null;
-			}
 			foreach (Type type in types)
 			{
 				if (typeof(Component).IsAssignableFrom(type))

@@ -84,7 +84,7 @@ namespace Tests
 			}
 			bool chooseType = hand[i].IsBooster && Gm.IsPlayAreaEmpty;
 			CardType type = hand[i].Type;
-			Do("call GameManager.PutCard " + i);
+			Drag(i);
 			if (chooseType)
 			{
 				Assert.True(RunUntil(() => Gm.SelectTypePanel.activeSelf, 5));

@@ -47,7 +47,7 @@ namespace Tests
 		void Play(Card card)
 		{
 			Assert.True(OwnersTurn());
-			Do("call GameManager.PutCard " + Gm.PlayerModels[0].Cards.IndexOf(card));
+			Drag(Gm.PlayerModels[0].Cards.IndexOf(card));
 			Assert.True(RunUntil(() => !Gm.PlayerModels[0].Cards.Contains(card), 5));
 		}
 
@@ -55,11 +55,11 @@ namespace Tests
 
 		DragCardHandler HandlerOf(Card card) => Handlers.Single(h => h != null && h.enabled && h.IndexObject == Gm.PlayerModels[0].Cards.IndexOf(card));
 
-		// By hand: drags the card dy px up (onto the table) or down.
-		static void Drag(DragCardHandler drag, float dy)
+		// By hand: a drop below the start only puts the card back.
+		static void DragDown(DragCardHandler drag)
 		{
 			drag.OnBeginDrag(null);
-			Input.mousePosition = drag.StartPosition + new Vector3(0, dy, 0);
+			Input.mousePosition = drag.StartPosition + new Vector3(0, -200, 0);
 			drag.OnDrag(null);
 			drag.OnEndDrag(null);
 		}
@@ -89,11 +89,14 @@ namespace Tests
 			Assert.Contains(false, Handlers.Select(h => h.enabled));
 			Card chosen = hand.First(c => c.IsBooster || c.Type == open.Type);
 			DragCardHandler drag = HandlerOf(chosen);
-			Drag(drag, -200);   // a drop below the start only puts the card back
+			DragDown(drag);
 			Do("run 1");
 			Assert.Equal(7, hand.Count);
 			Assert.Equal(drag.StartPosition, drag.transform.position);
-			Drag(drag, 200);
+			int wrongSuit = Handlers.ToList().FindIndex(h => !h.enabled);
+			Assert.Equal("card " + wrongSuit + " can't be dragged now", Game.Execute("drag " + wrongSuit));
+			Assert.Equal(7, hand.Count);
+			Drag(hand.IndexOf(chosen));
 			Assert.True(RunUntil(() => hand.Count == 6, 5));
 			Assert.Same(chosen, Gm.PlayAreaModel.PlayDeck[0].Single());
 
@@ -190,7 +193,7 @@ namespace Tests
 			Assert.Equal((int)other[0], Gm.GVManager.LastNotGroupingIndex);
 			Assert.All(Handlers, h => Assert.False(h != null && h.enabled));   // the open suit is not the lead
 			Do("call GameManager.CreateViewGroupingCard " + (int)lead);
-			Drag(HandlerOf(match), 200);
+			Drag(Gm.PlayerModels[0].Cards.IndexOf(match));
 			Assert.True(RunUntil(() => Gm.PlayAreaModel.PlayDeck[0].Contains(match), 5));
 		}
 

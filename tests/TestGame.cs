@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using CangkulanHost;
+using LansaRen.Cangkulan.Controller;
+using LansaRen.Cangkulan.View;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -27,6 +29,17 @@ namespace Tests
 		protected string Print(string target)
 		{
 			return Game.Execute("print " + target);
+		}
+
+		/// <summary>Drags onto the table, with the host's `drag`, the hand's card that plays the model's card at that index.</summary>
+		protected void Drag(int modelIndex)
+		{
+			int n = Engine.Find<PlayerCardsViewer>().Cards.FindIndex(card =>
+			{
+				DragCardHandler handler = card.GetComponent<DragCardHandler>();
+				return handler != null && handler.enabled && handler.IndexObject == modelIndex;
+			});
+			Do("drag " + n);
 		}
 
 		protected bool RunUntil(Func<bool> condition, float seconds = 30)

@@ -12,7 +12,7 @@ namespace UnityEngine.Events
 	[Serializable]
 	public abstract class UnityEventBase
 	{
-		internal List<UnityAction> calls = new List<UnityAction>();
+		internal List<Delegate> calls = new List<Delegate>();
 		public void RemoveAllListeners() { calls.Clear(); }
 	}
 
@@ -20,6 +20,13 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+		public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
+	}
+
+	[Serializable]
+	public abstract class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
 	}
 }

@@ -50,17 +50,33 @@ namespace UnityEngine.UI
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 	}
 
+	// A Toggle or Slider tells its listeners of each change of its value, whoever makes it (as Unity's do).
 	public class Toggle : Selectable
 	{
-		public bool isOn { get; set; }
+		[Serializable]
+		public class ToggleEvent : UnityEvent<bool> { }
+		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+		bool _isOn;
+		public bool isOn
+		{
+			get => _isOn;
+			set { if (_isOn == value) return; _isOn = value; onValueChanged.Invoke(value); }
+		}
 	}
 
 	public class Slider : Selectable
 	{
+		[Serializable]
+		public class SliderEvent : UnityEvent<float> { }
+		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 		float _value;
 		public float minValue { get; set; } = 0;
 		public float maxValue { get; set; } = 1;
-		public float value { get => _value; set => _value = Mathf.Clamp(value, minValue, maxValue); }
+		public float value
+		{
+			get => _value;
+			set { float v = Mathf.Clamp(value, minValue, maxValue); if (_value == v) return; _value = v; onValueChanged.Invoke(v); }
+		}
 	}
 
 	public class Scrollbar : Selectable
