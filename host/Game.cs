@@ -39,6 +39,7 @@ namespace CangkulanHost
 			Game game = new Game();
 			game.Store = new Store();
 			game.BackEnd = new BackEnd(game.Store);
+			game.BackEnd.Version = int.Parse(Environment.GetEnvironmentVariable("CANGKULAN_SERVER_VERSION") ?? "1", CultureInfo.InvariantCulture);
 			game.ServerUrl = game.BackEnd.Start();
 			game.GameServer = new GameServer(game.Store);
 			PhotonPeer.LoopbackServer = game.GameServer;
@@ -162,7 +163,8 @@ namespace CangkulanHost
 
 		static string ButtonText(Button button)
 		{
-			Text text = button.GetComponentInChildren<Text>();
+			// Its own label, else the first text of the row it stands in.
+			Text text = button.GetComponentInChildren<Text>() ?? (button.transform.parent == null ? null : button.transform.parent.GetComponentInChildren<Text>());
 			return text == null ? "" : ": " + text.text;
 		}
 
@@ -350,10 +352,8 @@ namespace CangkulanHost
 				return "null";
 			if (value is string || !(value is IEnumerable))
 				return value.ToString();
-			StringBuilder text = new StringBuilder();
-			foreach (object item in (IEnumerable)value)
-				text.Append(text.Length > 0 ? ", " : "").Append(item == null ? "null" : item.ToString());
-			return text.ToString();
+			// Items that are lists themselves (e.g. the table's piles) in brackets.
+			return string.Join(", ", ((IEnumerable)value).Cast<object>().Select(item => item is IEnumerable && !(item is string) ? "[" + Format(item) + "]" : Format(item)));
 		}
 
 		/// <summary>Splits on blanks; "double quotes" keep blanks inside one argument.</summary>

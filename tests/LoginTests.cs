@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -84,8 +85,9 @@ namespace Tests
 		{
 			foreach (string button in new[] { "UpdateClient", "CancelUpdate" })
 			{
-				Start();
-				Game.BackEnd.Version = 2;
+				Environment.SetEnvironmentVariable("CANGKULAN_SERVER_VERSION", "2");
+				try { Start(); }
+				finally { Environment.SetEnvironmentVariable("CANGKULAN_SERVER_VERSION", null); }
 				Do("run 3");
 				Assert.True(Panel("_updateClientVersionPanel").activeSelf);
 				Do("call LoginManager." + button);

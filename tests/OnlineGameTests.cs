@@ -246,8 +246,7 @@ namespace Tests
 				Assert.NotNull(other.Await((byte)Cangkulan.Controller.NetworkPeer.OperationCodeResponse.StartGame));
 				other.Send(Cangkulan.Photon.Enums.OperationCode.InGamePeer, 241, true);
 				Assert.True(RunUntil(() => Gm != null && !F<bool>(Gm, "_isWaitingReady")));
-				var chat = Engine.Find<LansaRen.Cangkulan.Controller.ChatManager>();
-				chat.MessageField.text = "halo";
+				Do("set ChatManager.MessageField halo");
 				Do("call ChatManager.SendChat");
 				Engine.Find<LansaRen.Cangkulan.Controller.EmoticonManager>().SendEmoticonAction(2);
 				Engine.Find<LansaRen.Cangkulan.Controller.QuickChatManager>().SendQuickChatAction(1);

@@ -253,12 +253,10 @@ namespace Tests
 			var other = Other();
 			other.Join("Guest");
 			Assert.True(Players(2));
-			Menu.CManager.MessageField.text = "halo";
+			Do("set ChatManager.MessageField halo");
 			Do("call ChatManager.SendChat");
-			Menu.EmotManager.ViewGenerator.ParentList.GetChild(1).GetComponent<Button>().onClick.Invoke();
-			Transform quickChats = Menu.QuickChatManger.ViewGenerator.ParentList;
-			Enumerable.Range(0, quickChats.childCount).Select(i => quickChats.GetChild(i).GetComponent<Button>())
-				.First(b => b != null && b.GetComponentInChildren<Text>().text == "Nice card!").onClick.Invoke();
+			Do("tap Emoticon(Clone) 1");
+			TapText("Nice card!");
 			Do("run 1");
 			Assert.Equal("halo", other.Last(OperationCode.Chat).Parameters[(byte)P.Messages]);
 			Assert.Equal("1", other.Last(OperationCode.Emot).Parameters[(byte)P.Messages]);

@@ -174,9 +174,9 @@ namespace Tests
 			Assert.True(RunUntil(() => !Loading));
 			Assert.Equal("1 [Video] Watch a video (100), 2 [Interstitial] View an ad (50)", Print("RewardSystemManager.Rewards"));
 			var view = Engine.Find<RewardListViewManager>();
-			Field<List<GameObject>>(view, "_listReward")[0].GetComponent<RewardView>().Button.onClick.Invoke();   // StartToClaim
+			TapText("Watch a video");   // the row: StartToClaim
 			Assert.True(RunUntil(() => Field<SellaVan.PHPServerConn.Data.RewardData>(view, "_detailReward") != null));
-			Field<RewardView>(view, "_detailView").Button.onClick.Invoke();   // ClaimReward: the video plays
+			TapText("Watch a video");   // the detail, listed before the rows: ClaimReward, the video plays
 			Assert.True(RunUntil(() => Gem == gems + 100, 15));   // the watcher's next get-rewards
 			Assert.Equal(gems + 100, ServerGems);
 			Do("call MenuController.AcceptRewardClaim");

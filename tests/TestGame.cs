@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using CangkulanHost;
 using LansaRen.Cangkulan.Controller;
 using LansaRen.Cangkulan.View;
@@ -29,6 +30,13 @@ namespace Tests
 		protected string Print(string target)
 		{
 			return Game.Execute("print " + target);
+		}
+
+		/// <summary>Taps, with the host's `tap`, the first button listed with that text.</summary>
+		protected void TapText(string text)
+		{
+			string line = Game.Execute("tap").Split('\n').Select(l => l.TrimEnd('\r')).First(l => l.EndsWith(": " + text));
+			Do("tap " + line.Substring(0, line.Length - text.Length - 2));
 		}
 
 		/// <summary>Drags onto the table, with the host's `drag`, the hand's card that plays the model's card at that index.</summary>

@@ -160,6 +160,7 @@ namespace UnityEngine
 			set => localPosition = parentT == null ? value : value - parentT.position;
 		}
 		public Transform root => parentT == null ? this : parentT.root;
+		public Transform parent => parentT;
 		public int childCount => children.Count;
 
 		public void SetParent(Transform parent, bool worldPositionStays)
