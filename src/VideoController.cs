@@ -198,7 +198,6 @@ public class VideoController : MonoBehaviour {
         SkipButton.interactable = false;
         SkipButton.gameObject.SetActive(false);
         VideoTimeLeft.gameObject.SetActive(false);
-        DestroyMediaPlayer();
     }
 
     void OnExitButtonClicked()

@@ -140,15 +140,31 @@ namespace Tests
 		{
 			StartOnline();
 			Move(false);
+			DropAndRejoin();
+			Assert.True(Hand.Count > 0);
+			Assert.Equal(Hand.Count, Gm.CardOnHands[F<int>(Gm, "_mySeatIndex")]);
+			// Again when the round starts on the guest's lead: every card may open it.
+			for (int turns = 0; turns < 300 && RunUntil(() => Done || MyTurn, 60) && !Done && !Gm.IsPlayAreaEmpty; turns++)
+				Move(false);
+			Assert.True(MyTurn && Gm.IsPlayAreaEmpty);
+			DropAndRejoin();
+			Assert.True(RunUntil(() => MyTurn, 5));
+			var handlers = ((LansaRen.Cangkulan.View.PlayerCardsViewer)Gm.PlayerCardView[0]).Cards.Select(o => o.GetComponent<LansaRen.Cangkulan.Controller.DragCardHandler>()).ToList();
+			Assert.All(handlers, h => Assert.True(h.enabled));
+			int count = Hand.Count;
+			SinglePlayerTests.Drag(handlers[0], 200);
+			Assert.True(RunUntil(() => Hand.Count == count - 1, 5));
+			PlayToEnd();
+		}
+
+		void DropAndRejoin()
+		{
 			Do("call NetworkController.Disconnect");
 			Assert.True(RunUntil(() => Scene == "MainMenu", 5));
 			Do("run 1");
 			Do("call MenuController.Rejoin");
 			Assert.True(RunUntil(() => Scene == "MultiPlayer" && Gm != null && !F<bool>(Gm, "_isWaitingReady"), 10));
 			Assert.False(GM.IsRejoin);
-			Assert.True(Hand.Count > 0);
-			Assert.Equal(Hand.Count, Gm.CardOnHands[F<int>(Gm, "_mySeatIndex")]);
-			PlayToEnd();
 		}
 
 		[Fact]

@@ -235,9 +235,17 @@ namespace Tests
 			Assert.Equal("Tap here to skip", video.TimeToSkipText.text);
 			bool skipped = false;
 			video.OnVideoSkipped += () => skipped = true;
-			video.SkipButton.onClick.Invoke();
-			Assert.True(RunUntil(() => skipped, 1));
-			Assert.True(RunUntil(() => video.MediaPlayerParent == null, 1));
+			System.IO.TextWriter console = System.Console.Out;
+			var log = new System.IO.StringWriter();
+			System.Console.SetOut(log);   // the skip handling's frames must log no exception
+			try
+			{
+				video.SkipButton.onClick.Invoke();
+				Assert.True(RunUntil(() => skipped, 1));
+				Assert.True(RunUntil(() => video.MediaPlayerParent == null, 1));
+			}
+			finally { System.Console.SetOut(console); }
+			Assert.DoesNotContain("Exception", log.ToString());
 		}
 	}
 }

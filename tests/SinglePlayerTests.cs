@@ -56,7 +56,7 @@ namespace Tests
 		DragCardHandler HandlerOf(Card card) => Handlers.Single(h => h != null && h.enabled && h.IndexObject == Gm.PlayerModels[0].Cards.IndexOf(card));
 
 		// By hand: drags the card dy px up (onto the table) or down.
-		static void Drag(DragCardHandler drag, float dy)
+		internal static void Drag(DragCardHandler drag, float dy)
 		{
 			drag.OnBeginDrag(null);
 			Input.mousePosition = drag.StartPosition + new Vector3(0, dy, 0);

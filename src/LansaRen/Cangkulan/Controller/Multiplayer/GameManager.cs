@@ -1216,6 +1216,7 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
             if (playArea != null)
             {
                 int playAreaLength = playArea.Length;
+                IsPlayAreaEmpty = playAreaLength == 0;
                 Debug.Log("play area length inited = " + playAreaLength);
                 if (playAreaLength != 0)
                 {
