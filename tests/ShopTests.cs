@@ -230,14 +230,22 @@ namespace Tests
 			VideoController video = Engine.Find<VideoController>();
 			Assert.True(RunUntil(() => video.MediaPlayer != null && video.MediaPlayer.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING, 2));
 			Do("run 4");
-			Assert.False(video.SkipButton.interactable);
+			Assert.StartsWith("not interactable", Game.Execute("tap SkipButton"));
 			Assert.True(RunUntil(() => video.SkipButton.interactable, 2));
 			Assert.Equal("Tap here to skip", video.TimeToSkipText.text);
 			bool skipped = false;
 			video.OnVideoSkipped += () => skipped = true;
-			video.SkipButton.onClick.Invoke();
-			Assert.True(RunUntil(() => skipped, 1));
-			Assert.True(RunUntil(() => video.MediaPlayerParent == null, 1));
+			System.IO.TextWriter console = System.Console.Out;
+			var log = new System.IO.StringWriter();
+			System.Console.SetOut(log);   // the skip handling's frames must log no exception
+			try
+			{
+				Do("tap SkipButton");
+				Assert.True(RunUntil(() => skipped, 1));
+				Assert.True(RunUntil(() => video.MediaPlayerParent == null, 1));
+			}
+			finally { System.Console.SetOut(console); }
+			Assert.DoesNotContain("Exception", log.ToString());
 		}
 	}
 }
