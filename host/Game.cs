@@ -348,7 +348,7 @@ namespace CangkulanHost
 
 		static string Format(object value)
 		{
-			if (value == null)
+			if (value == null || (value is UnityEngine.Object && (UnityEngine.Object)value == null))   // destroyed reads as null
 				return "null";
 			if (value is string || !(value is IEnumerable))
 				return value.ToString();
