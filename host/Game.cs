@@ -34,7 +34,7 @@ namespace CangkulanHost
 			if (dataDir != null)
 				Environment.SetEnvironmentVariable("CANGKULAN_DATA", dataDir);
 			Game game = new Game();
-			game.Store = new Store();
+			game.Store = Store.Load(System.IO.Path.Combine(Application.persistentDataPath, "backend.json"));
 			game.BackEnd = new BackEnd(game.Store);
 			game.ServerUrl = game.BackEnd.Start();
 			game.GameServer = new GameServer(game.Store);

@@ -29,7 +29,8 @@ namespace Tests
 			Do("call LoginManager.CloseFirstLoadinPanel");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu"));
 			Assert.Single(Game.Store.Users);
-			Assert.Equal(users[0].SessionId, Print("MyData.SessionId"));
+			Assert.Equal(users[0].GuestKey, Game.Store.Users[0].GuestKey);   // the back-end kept the guest in its file
+			Assert.Equal(Game.Store.Users[0].SessionId, Print("MyData.SessionId"));
 		}
 
 		[Fact]
@@ -122,14 +123,13 @@ namespace Tests
 		}
 
 		/// <summary>A first start as a guest, then the program started again on the same data
-		/// folder, with the back-end keeping its users; returns them.</summary>
+		/// folder; returns the first start's users.</summary>
 		List<StandInServers.User> Restart()
 		{
 			StartAsGuest();
 			List<StandInServers.User> users = Game.Store.Users;
 			Game.Stop();
 			Start();
-			Game.Store.Users.AddRange(users);
 			return users;
 		}
 

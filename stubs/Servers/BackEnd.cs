@@ -104,7 +104,11 @@ namespace StandInServers
             object answer;
             try
             {
-                lock (_store.Lock) answer = handler(HttpUtility.ParseQueryString(body));
+                lock (_store.Lock)
+                {
+                    answer = handler(HttpUtility.ParseQueryString(body));
+                    _store.Save();
+                }
             }
             catch (Failure f)
             {

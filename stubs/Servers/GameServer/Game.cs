@@ -66,6 +66,7 @@ namespace StandInServers
 					{
 						BotStep(g);
 						RunBots(g);
+						store.Save();
 					}
 					Watch(g);
 				}

@@ -53,13 +53,19 @@ namespace StandInServers
 			public void OnRequest(OperationRequest request)
 			{
 				lock (Server.store.Lock)
+				{
 					Server.Handle(this, request.OperationCode, request.Parameters);
+					Server.store.Save();
+				}
 			}
 
 			public void OnDisconnect()
 			{
 				lock (Server.store.Lock)
+				{
 					Server.Drop(this);
+					Server.store.Save();
+				}
 			}
 		}
 

@@ -1,5 +1,6 @@
 // Stands in for the game server's per-user data (boosters, items, bot type, running game) beside the shared User.
 using System.Collections.Generic;
+using System.Text.Json.Serialization;
 
 namespace StandInServers
 {
@@ -9,6 +10,6 @@ namespace StandInServers
 		public int CardSleeveID = -1, TableBackgroundID = -1;
 		public int BotType;
 		public int WinStreak;
-		public GameServer.Game InGame;                 // the game the user was dealt into, until it sees the end or leaves on purpose
+		[JsonIgnore] public GameServer.Game InGame;                 // the game the user was dealt into, until it sees the end or leaves on purpose
 	}
 }
