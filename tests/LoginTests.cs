@@ -34,7 +34,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void FirstFacebookLoginSendsTheChosenNameAndSavesThePicture()
+		public void FirstFacebookLoginSendsTheChosenNameSavesThePictureAndSignsInAgainAtTheNextStart()
 		{
 			Start();
 			Do("run 3");
@@ -51,6 +51,13 @@ namespace Tests
 			Assert.Equal(SPFacebook.StandInId, user.FacebookId);
 			Assert.Equal("Budi", Print("MyData.Name"));
 			Assert.True(File.Exists(Path.Combine(DataDir, "ProfilePicture.png")));
+			Game.Stop();
+			Start();   // Facebook's sign-in is restored at Init: no button, no offline panel
+			Do("run 3");
+			Do("call LoginManager.CloseFirstLoadinPanel");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu"));
+			Assert.Single(Game.Store.Users);
+			Assert.Equal("Budi", Print("MyData.Name"));
 		}
 
 		[Fact]

@@ -299,7 +299,6 @@ namespace Tests
 		{
 			SPFacebook.StandInFriends = friends.Select(id => new FacebookUserInfo(new Hashtable { { "id", id }, { "name", "Friend " + id } })).ToList();
 			Start();
-			lock (Game.Store.Lock) Game.Store.FacebookFriends[SPFacebook.StandInId] = friends;
 			Do("run 3");
 			Do("call LoginManager.CloseFirstLoadinPanel");
 			Do("call LoginManager.FacebookLogin");

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -191,13 +192,13 @@ namespace Tests
 		[Fact]
 		public void FacebookLoginSeesTheGlobalBoardAndItsFriendsBoard()
 		{
+			SPFacebook.StandInFriends = new List<FacebookUserInfo> { new FacebookUserInfo(new Hashtable { { "id", "200" }, { "name", "Friend" } }) };
 			Start();
 			lock (Game.Store.Lock)
 			{
 				Game.Store.AddUser("Friend").FacebookId = "200";
 				Game.Store.AddUser("Stranger").FacebookId = "300";
 				Game.Store.Users[0].Win = 5;   // Friend
-				Game.Store.FacebookFriends[SPFacebook.StandInId] = new[] { "200" };
 			}
 			Do("run 3");
 			Do("call LoginManager.CloseFirstLoadinPanel");

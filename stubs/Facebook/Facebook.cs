@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
@@ -33,10 +34,22 @@ public abstract class SA_Singleton<T> : MonoBehaviour where T : MonoBehaviour
 
 public class SPFacebook : SA_Singleton<SPFacebook>
 {
-	// The account Login signs in with; set by the host or a test.
-	public static string StandInId = "100001";
-	public static string StandInName = "Facebook Player";
-	public static List<FacebookUserInfo> StandInFriends = new List<FacebookUserInfo>();
+	// The account Login signs in with, and its friends: from CANGKULAN_FACEBOOK_ID, _NAME and _FRIENDS (ids, comma-separated), or set by a test.
+	public static string StandInId = Setting("ID") ?? "100001";
+	public static string StandInName = Setting("NAME") ?? "Facebook Player";
+	public static List<FacebookUserInfo> StandInFriends = (Setting("FRIENDS") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+		.Select(id => new FacebookUserInfo(new Hashtable { { "id", id }, { "name", id } })).ToList();
+
+	static string Setting(string name)
+	{
+		string value = Environment.GetEnvironmentVariable("CANGKULAN_FACEBOOK_" + name);
+		return string.IsNullOrEmpty(value) ? null : value;
+	}
+
+	// The sign-in the SDK keeps on the device (id, name, token), restored by Init.
+	class SignIn { public string Id { get; set; } public string Name { get; set; } public string Token { get; set; } }
+	static string SignInFile { get { return Path.Combine(Application.persistentDataPath, "facebook.json"); } }
+	SignIn _signIn;
 
 	public event Action OnInitCompleteAction = delegate { };
 	public event Action<FB_APIResult> OnAuthCompleteAction = delegate { };
@@ -54,6 +67,12 @@ public class SPFacebook : SA_Singleton<SPFacebook>
 		Engine.NextFrame(() =>
 		{
 			IsInited = true;
+			if (File.Exists(SignInFile))
+			{
+				_signIn = JsonSerializer.Deserialize<SignIn>(File.ReadAllText(SignInFile));
+				IsLoggedIn = true;
+				AccessToken = _signIn.Token;
+			}
 			OnInitCompleteAction();
 		});
 	}
@@ -69,6 +88,8 @@ public class SPFacebook : SA_Singleton<SPFacebook>
 			}
 			IsLoggedIn = true;
 			AccessToken = "fb-" + StandInId;
+			_signIn = new SignIn { Id = StandInId, Name = StandInName, Token = AccessToken };
+			File.WriteAllText(SignInFile, JsonSerializer.Serialize(_signIn));
 			OnAuthCompleteAction(new FB_APIResult(true, JsonSerializer.Serialize(new Dictionary<string, string> { { "access_token", AccessToken } }), null));
 		});
 	}
@@ -82,7 +103,7 @@ public class SPFacebook : SA_Singleton<SPFacebook>
 				OnUserDataRequestCompleteAction(FB_APIResult.Failed("Not logged in"));
 				return;
 			}
-			var data = new Dictionary<string, string> { { "id", StandInId }, { "name", StandInName } };
+			var data = new Dictionary<string, string> { { "id", _signIn.Id }, { "name", _signIn.Name } };
 			userInfo = new FacebookUserInfo(data);
 			OnUserDataRequestCompleteAction(new FB_APIResult(true, JsonSerializer.Serialize(data), null));
 		});
@@ -97,7 +118,7 @@ public class SPFacebook : SA_Singleton<SPFacebook>
 				OnFriendsDataRequestCompleteAction(FB_APIResult.Failed("Not logged in"));
 				return;
 			}
-			friendsList = StandInFriends.Take(limit).ToList();
+			friendsList = (_signIn.Id == StandInId ? StandInFriends : new List<FacebookUserInfo>()).Take(limit).ToList();
 			var data = friendsList.Select(f => new Dictionary<string, string> { { "id", f.id }, { "name", f.name } }).ToList();
 			OnFriendsDataRequestCompleteAction(new FB_APIResult(true, JsonSerializer.Serialize(new Dictionary<string, object> { { "data", data } }), null));
 		});

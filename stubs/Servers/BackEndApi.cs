@@ -1,4 +1,4 @@
-// Stands in for the game's PHP back-end: what each path does with the in-memory Store.
+// Stands in for the game's PHP back-end: what each path does with the Store.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -78,6 +78,9 @@ namespace StandInServers
                 user = NewUser(string.IsNullOrEmpty(f["name"]) ? "Player" : f["name"]);
                 user.FacebookId = fbId;
             }
+            // Asks Facebook (its stand-in) for the token's friends, for the friends' board.
+            if (fbId == SPFacebook.StandInId)
+                _store.FacebookFriends[fbId] = SPFacebook.StandInFriends.Select(x => x.id).ToArray();
             return Signed(user);
         }
 
