@@ -80,7 +80,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void BoughtTableIsOwnedPaidForAndKeptWhenEquipped()
+		public void BoughtTableIsOwnedPaidForAndKeptWhenEquippedAtTheNextStart()
 		{
 			StartAsGuest();
 			int gems = ServerGems;
@@ -93,6 +93,14 @@ namespace Tests
 			TapItem(0, 1);   // now the use button
 			Assert.Equal("1", Print("MyData.SelectedTable"));
 			Assert.True(RunUntil(() => { lock (Game.Store.Lock) return Me.TableBackgroundID == 1; }));
+			Game.Stop();
+			Start();   // the next start's profile keeps the table
+			Do("run 3");
+			Do("call LoginManager.CloseFirstLoadinPanel");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu" && LoginManager.Instance.IsConnected));
+			Do("run 1");
+			Assert.Equal("1", Print("MyData.SelectedTable"));
+			OpenShop(0);
 			TapItem(0, 1);   // cancel use: the default table again
 			Assert.Equal("-1", Print("MyData.SelectedTable"));
 			Assert.True(RunUntil(() => { lock (Game.Store.Lock) return Me.TableBackgroundID == -1; }));

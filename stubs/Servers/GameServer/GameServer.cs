@@ -280,6 +280,7 @@ namespace StandInServers
 						else
 							peer.User.TableBackgroundID = id;
 						Send(peer, OperationCode.ChangeItem, Params(P.ItemType, type, P.ItemID, id));
+						SendItems(peer);
 					}
 					break;
 				case (byte)OperationCode.Botype:
@@ -326,7 +327,7 @@ namespace StandInServers
 			SendProfile(peer, 0);
 		}
 
-		/// <summary>The GetID answer: the session's profile, and the gems a level-up gave (0: none).</summary>
+		/// <summary>The GetID answer: the session's profile, and the gems a level-up gave (0: none); then its sleeve and table.</summary>
 		static void SendProfile(Peer peer, int levelUpGems)
 		{
 			User u = peer.User;
@@ -340,6 +341,14 @@ namespace StandInServers
 			if (levelUpGems != 0)
 				answer[(byte)P.Gem] = levelUpGems;
 			Send(peer, OperationCode.GetID, answer);
+			SendItems(peer);
+		}
+
+		/// <summary>UpdateItem for the sleeve (type 0) and the table (type 1): the client's MyData copies them at each profile update.</summary>
+		static void SendItems(Peer peer)
+		{
+			Send(peer, OperationCode.UpdateItem, Params(P.ItemType, (byte)0, P.ItemID, peer.User.CardSleeveID));
+			Send(peer, OperationCode.UpdateItem, Params(P.ItemType, (byte)1, P.ItemID, peer.User.TableBackgroundID));
 		}
 
 		/// <summary>A lobby join; one asking to rejoin (IsRequest) goes back into the user's running game, any other gives it up.</summary>
