@@ -191,7 +191,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void StopMatchMakingCancelsTheSearch()
+		public void StopMatchMakingCancelsTheSearchAndTheNextStartFindsARoom()
 		{
 			StartAsGuest();
 			EnterLobby();
@@ -200,6 +200,9 @@ namespace Tests
 			Do("run 2");
 			Assert.Equal(NetworkController.NetworkState.OnLobby, State);
 			Assert.False(Menu.IsInGameRoom);
+			Assert.Empty(ShownRooms());   // the room matchmaking made for the player is gone
+			Do("call MenuController.StartMatchMaking");
+			Assert.True(Players(1));
 		}
 
 		[Fact]

@@ -83,6 +83,7 @@ namespace StandInServers
 			public bool InGame;      // sent InGamePeer for the running game (after a rejoin: has the game state)
 			public bool Rejoining;   // back in its running game, waiting for the game state
 			public int LevelUpGems = -1;   // a finished game's profile still to send (the level-up gems), -1 none
+			public bool Matched;     // put in its room by matchmaking
 			public List<CangkulanServer.Game.Card> Hand = new List<CangkulanServer.Game.Card>();
 			public bool IsBot { get { return User == null; } }
 		}
@@ -233,6 +234,8 @@ namespace StandInServers
 				case (byte)OperationCode.MatchMaking:
 					if (Get<bool>(q, P.IsRequest) && room == null)
 						MatchMaking(peer);
+					else if (!Get<bool>(q, P.IsRequest) && me != null && me.Matched && !room.Playing)
+						Leave(peer);   // stopped: back out of the room matchmaking put the player in
 					break;
 				case (byte)OperationCode.Search:
 					Search(peer, Get<string>(q, P.Password, string.Empty));
@@ -564,6 +567,8 @@ namespace StandInServers
 				var properties = new Hashtable { { (byte)P.GameName, peer.User.Name + "'s Room" }, { (byte)P.Bet, CreateBet } };
 				Join(peer, peer.User.Name, properties, -1);
 			}
+			if (peer.Actor != null)
+				peer.Actor.Matched = true;
 		}
 
 		void Search(Peer peer, string text)
