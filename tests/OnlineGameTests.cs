@@ -42,10 +42,12 @@ namespace Tests
 			return c.IsBooster || Gm.IsPlayAreaEmpty || c.Type == Gm.CurrentPlayType;
 		}
 
+		int seed = 7;
+
 		/// <summary>The guest's own room, boosters bought and switched on, started: waits for the first turn.</summary>
 		void StartOnline(params int[] boosters)
 		{
-			Engine.Seed(7);   // the deal and the bots' plays
+			Engine.Seed(seed);   // the deal and the bots' plays
 			StartAsGuest();
 			lock (Game.Store.Lock)
 				Me.Gems += 30000;
@@ -64,13 +66,12 @@ namespace Tests
 			Assert.True(RunUntil(() => Gm != null && !F<bool>(Gm, "_isWaitingReady") && MyTurn));
 		}
 
-		/// <summary>One turn: the first normal card that fits (a booster if wanted and allowed), else Cangkul.</summary>
-		void Move(bool booster)
+		/// <summary>One turn: the first normal card that fits, else a booster, else Cangkul; keep plays the booster
+		/// at once on an empty table (where it takes the type chosen) and otherwise only when nothing else fits.</summary>
+		void Move(bool keep)
 		{
 			List<Card> hand = Hand;
-			int i = booster ? hand.FindIndex(c => c.IsBooster && c.Type == CardType.Wild) : -1;
-			if (booster && i < 0)
-				i = hand.FindIndex(c => c.IsBooster);
+			int i = keep && Gm.IsPlayAreaEmpty ? hand.FindIndex(c => c.IsBooster) : -1;
 			if (i < 0)
 				i = hand.FindIndex(c => !c.IsBooster && CanPlay(c));
 			if (i < 0)
@@ -124,11 +125,12 @@ namespace Tests
 		}
 
 		[Fact]
-		public void BoostersArePlayedOnlineWithTheTypeChoiceAndTheExchangeTarget()
+		public void OnlyTheLastBoosterSwitchedOnIsDealtAndPlayedWithTheTypeChoiceAndTheExchangeTarget()
 		{
-			StartOnline(1, 2, 3, 4);
-			Assert.Equal(4, Hand.Count(c => c.IsBooster));
-			Assert.Empty(Me.Boosters);
+			seed = 4;   // a deal where the player leads an empty table before the booster is all that fits
+			StartOnline(1, 3);   // the wild on, then the exchange: the wild goes off
+			Assert.Equal(new[] { CardType.Exchange }, Hand.Where(c => c.IsBooster).Select(c => c.Type));
+			Assert.Equal(new[] { 1 }, Me.Boosters);   // the wild is kept for a later game
 			for (int turns = 0; turns < 100 && Hand.Any(c => c.IsBooster) && RunUntil(() => Done || MyTurn, 60) && !Done; turns++)
 				Move(true);
 			Assert.True(Chosen > 0);

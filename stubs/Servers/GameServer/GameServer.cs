@@ -268,6 +268,8 @@ namespace StandInServers
 							Error(peer, ErrorCode.CantUseBooster);
 							break;
 						}
+						if (use)
+							me.Boosters.Clear();   // one on at a time, as the client keeps them (MyData.SetUseBoosterStatus)
 						me.Boosters.Remove(effect);
 						if (use)
 							me.Boosters.Add(effect);
