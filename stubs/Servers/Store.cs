@@ -12,7 +12,7 @@ namespace StandInServers
         private static readonly JsonSerializerOptions Json = new JsonSerializerOptions { IncludeFields = true };
 
         [JsonIgnore] public readonly object Lock = new object();
-        [JsonIgnore] public string Path;   // the file it is kept in (null: memory only)
+        [JsonIgnore] public string Path;   // the file it is kept in
         public List<User> Users = new List<User>();
         public Dictionary<string, string> Devices = new Dictionary<string, string>();          // device id -> reg code
         public Dictionary<int, Dictionary<int, int>> OwnedItems = new Dictionary<int, Dictionary<int, int>>(); // user -> item -> amount
