@@ -37,7 +37,7 @@ namespace CangkulanHost
 			if (dataDir != null)
 				Environment.SetEnvironmentVariable("CANGKULAN_DATA", dataDir);
 			Game game = new Game();
-			game.Store = new Store();
+			game.Store = Store.Load(System.IO.Path.Combine(Application.persistentDataPath, "backend.json"));
 			game.BackEnd = new BackEnd(game.Store);
 			game.BackEnd.Version = int.Parse(Environment.GetEnvironmentVariable("CANGKULAN_SERVER_VERSION") ?? "1", CultureInfo.InvariantCulture);
 			game.ServerUrl = game.BackEnd.Start();

@@ -30,11 +30,12 @@ namespace Tests
 			Do("call LoginManager.CloseFirstLoadinPanel");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu"));
 			Assert.Single(Game.Store.Users);
-			Assert.Equal(users[0].SessionId, Print("MyData.SessionId"));
+			Assert.Equal(users[0].GuestKey, Game.Store.Users[0].GuestKey);   // the back-end kept the guest in its file
+			Assert.Equal(Game.Store.Users[0].SessionId, Print("MyData.SessionId"));
 		}
 
 		[Fact]
-		public void FirstFacebookLoginSendsTheChosenNameAndSavesThePicture()
+		public void FirstFacebookLoginSendsTheChosenNameSavesThePictureAndSignsInAgainAtTheNextStart()
 		{
 			Start();
 			Do("run 3");
@@ -51,6 +52,13 @@ namespace Tests
 			Assert.Equal(SPFacebook.StandInId, user.FacebookId);
 			Assert.Equal("Budi", Print("MyData.Name"));
 			Assert.True(File.Exists(Path.Combine(DataDir, "ProfilePicture.png")));
+			Game.Stop();
+			Start();   // Facebook's sign-in is restored at Init: no button, no offline panel
+			Do("run 3");
+			Do("call LoginManager.CloseFirstLoadinPanel");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu"));
+			Assert.Single(Game.Store.Users);
+			Assert.Equal("Budi", Print("MyData.Name"));
 		}
 
 		[Fact]
@@ -124,14 +132,13 @@ namespace Tests
 		}
 
 		/// <summary>A first start as a guest, then the program started again on the same data
-		/// folder, with the back-end keeping its users; returns them.</summary>
+		/// folder; returns the first start's users.</summary>
 		List<StandInServers.User> Restart()
 		{
 			StartAsGuest();
 			List<StandInServers.User> users = Game.Store.Users;
 			Game.Stop();
 			Start();
-			Game.Store.Users.AddRange(users);
 			return users;
 		}
 

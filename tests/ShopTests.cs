@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -79,7 +80,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void BoughtTableIsOwnedPaidForAndKeptWhenEquipped()
+		public void BoughtTableIsOwnedPaidForAndKeptWhenEquippedAtTheNextStart()
 		{
 			StartAsGuest();
 			int gems = ServerGems;
@@ -92,6 +93,14 @@ namespace Tests
 			TapItem(0, 1);   // now the use button
 			Assert.Equal("1", Print("MyData.SelectedTable"));
 			Assert.True(RunUntil(() => { lock (Game.Store.Lock) return Me.TableBackgroundID == 1; }));
+			Game.Stop();
+			Start();   // the next start's profile keeps the table
+			Do("run 3");
+			Do("call LoginManager.CloseFirstLoadinPanel");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu" && LoginManager.Instance.IsConnected));
+			Do("run 1");
+			Assert.Equal("1", Print("MyData.SelectedTable"));
+			OpenShop(0);
 			TapItem(0, 1);   // cancel use: the default table again
 			Assert.Equal("-1", Print("MyData.SelectedTable"));
 			Assert.True(RunUntil(() => { lock (Game.Store.Lock) return Me.TableBackgroundID == -1; }));
@@ -191,13 +200,13 @@ namespace Tests
 		[Fact]
 		public void FacebookLoginSeesTheGlobalBoardAndItsFriendsBoard()
 		{
+			SPFacebook.StandInFriends = new List<FacebookUserInfo> { new FacebookUserInfo(new Hashtable { { "id", "200" }, { "name", "Friend" } }) };
 			Start();
 			lock (Game.Store.Lock)
 			{
 				Game.Store.AddUser("Friend").FacebookId = "200";
 				Game.Store.AddUser("Stranger").FacebookId = "300";
 				Game.Store.Users[0].Win = 5;   // Friend
-				Game.Store.FacebookFriends[SPFacebook.StandInId] = new[] { "200" };
 			}
 			Do("run 3");
 			Do("call LoginManager.CloseFirstLoadinPanel");

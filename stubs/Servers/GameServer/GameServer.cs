@@ -53,13 +53,19 @@ namespace StandInServers
 			public void OnRequest(OperationRequest request)
 			{
 				lock (Server.store.Lock)
+				{
 					Server.Handle(this, request.OperationCode, request.Parameters);
+					Server.store.Save();
+				}
 			}
 
 			public void OnDisconnect()
 			{
 				lock (Server.store.Lock)
+				{
 					Server.Drop(this);
+					Server.store.Save();
+				}
 			}
 		}
 
@@ -77,6 +83,7 @@ namespace StandInServers
 			public bool InGame;      // sent InGamePeer for the running game (after a rejoin: has the game state)
 			public bool Rejoining;   // back in its running game, waiting for the game state
 			public int LevelUpGems = -1;   // a finished game's profile still to send (the level-up gems), -1 none
+			public bool Matched;     // put in its room by matchmaking
 			public List<CangkulanServer.Game.Card> Hand = new List<CangkulanServer.Game.Card>();
 			public bool IsBot { get { return User == null; } }
 		}
@@ -227,6 +234,8 @@ namespace StandInServers
 				case (byte)OperationCode.MatchMaking:
 					if (Get<bool>(q, P.IsRequest) && room == null)
 						MatchMaking(peer);
+					else if (!Get<bool>(q, P.IsRequest) && me != null && me.Matched && !room.Playing)
+						Leave(peer);   // stopped: back out of the room matchmaking put the player in
 					break;
 				case (byte)OperationCode.Search:
 					Search(peer, Get<string>(q, P.Password, string.Empty));
@@ -259,6 +268,8 @@ namespace StandInServers
 							Error(peer, ErrorCode.CantUseBooster);
 							break;
 						}
+						if (use)
+							me.Boosters.Clear();   // one on at a time, as the client keeps them (MyData.SetUseBoosterStatus)
 						me.Boosters.Remove(effect);
 						if (use)
 							me.Boosters.Add(effect);
@@ -274,6 +285,7 @@ namespace StandInServers
 						else
 							peer.User.TableBackgroundID = id;
 						Send(peer, OperationCode.ChangeItem, Params(P.ItemType, type, P.ItemID, id));
+						SendItems(peer);
 					}
 					break;
 				case (byte)OperationCode.Botype:
@@ -320,7 +332,7 @@ namespace StandInServers
 			SendProfile(peer, 0);
 		}
 
-		/// <summary>The GetID answer: the session's profile, and the gems a level-up gave (0: none).</summary>
+		/// <summary>The GetID answer: the session's profile, and the gems a level-up gave (0: none); then its sleeve and table.</summary>
 		static void SendProfile(Peer peer, int levelUpGems)
 		{
 			User u = peer.User;
@@ -334,6 +346,14 @@ namespace StandInServers
 			if (levelUpGems != 0)
 				answer[(byte)P.Gem] = levelUpGems;
 			Send(peer, OperationCode.GetID, answer);
+			SendItems(peer);
+		}
+
+		/// <summary>UpdateItem for the sleeve (type 0) and the table (type 1): the client's MyData copies them at each profile update.</summary>
+		static void SendItems(Peer peer)
+		{
+			Send(peer, OperationCode.UpdateItem, Params(P.ItemType, (byte)0, P.ItemID, peer.User.CardSleeveID));
+			Send(peer, OperationCode.UpdateItem, Params(P.ItemType, (byte)1, P.ItemID, peer.User.TableBackgroundID));
 		}
 
 		/// <summary>A lobby join; one asking to rejoin (IsRequest) goes back into the user's running game, any other gives it up.</summary>
@@ -549,6 +569,8 @@ namespace StandInServers
 				var properties = new Hashtable { { (byte)P.GameName, peer.User.Name + "'s Room" }, { (byte)P.Bet, CreateBet } };
 				Join(peer, peer.User.Name, properties, -1);
 			}
+			if (peer.Actor != null)
+				peer.Actor.Matched = true;
 		}
 
 		void Search(Peer peer, string text)
