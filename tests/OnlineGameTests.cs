@@ -114,6 +114,7 @@ namespace Tests
 		{
 			StartOnline();
 			Assert.Equal(7, Hand.Count);
+			Assert.Equal(-1, (int)GM.SelectedBackground);   // nothing equipped: the default table
 			int gems = Me.Gems;
 			PlayToEnd();
 			Assert.True(RunUntil(() => F<UnityEngine.GameObject>(Engine.Find<LansaRen.Cangkulan.View.Multiplayer.GameResultMultiplayerViewer>(), "_resultPanel").activeSelf, 20));
@@ -122,6 +123,30 @@ namespace Tests
 			Do("call GameManager.RestartGame");
 			Assert.True(RunUntil(() => Scene == "MainMenu" && !MC.IsRestartGame && MyData.Instance.Exp == Me.Exp && Me.Exp > 0, 10));
 			Assert.Equal(Me.Level, MyData.Instance.Level);
+		}
+
+		[Fact]
+		public void TheOwnersEquippedTableAndSleeveStayChosenInTheRoomAndDressTheOnlineGame()
+		{
+			StartAsGuest();
+			lock (Game.Store.Lock)
+				Game.Store.ItemsOf(Me.Id)[1] = Game.Store.ItemsOf(Me.Id)[3] = 1;   // Green Table and Red Sleeve owned
+			Do("call MenuController.OpenShopWindow 0");
+			Do("run 2");
+			TapText("Green Table");   // owned: the use button
+			Do("call ShopWindowViewer.OpenTab 1");
+			TapText("Red Sleeve");
+			Do("run 1");
+			Do("call MenuController.JoinLobby");
+			Do("run 2");
+			Do("call MenuController.CreateRoom");
+			Do("run 2");
+			Assert.Equal("1", Print("MyData.SelectedTable"));
+			Assert.Equal("3", Print("MyData.SelectedSleeve"));
+			Do("call MenuController.StartGame");
+			Assert.True(RunUntil(() => Gm != null && !F<bool>(Gm, "_isWaitingReady")));
+			Assert.Equal(1, (int)GM.SelectedBackground);
+			Assert.Equal(3, (int)GM.SelectedSleeve);
 		}
 
 		[Fact]

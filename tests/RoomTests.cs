@@ -230,6 +230,10 @@ namespace Tests
 			Do("call MenuController.OpenProfileInRoom 0");
 			Do("run 1");
 			Assert.Equal("Owner", Field<Text>(Field<object>(Menu, "_otherProfileViewer"), "_name").text);
+			owner.Send(OperationCode.ChangeItem, P.ItemType, (byte)1, P.ItemID, 2);   // the owner's table is the room's
+			Assert.True(RunUntil(() => (int)LansaRen.Cangkulan.Controller.Multiplayer.GameManager.SelectedBackground == 2, 5));
+			owner.Leave();   // the guest owns the room now: its own table, the default
+			Assert.True(RunUntil(() => (int)LansaRen.Cangkulan.Controller.Multiplayer.GameManager.SelectedBackground == -1, 5));
 		}
 
 		[Fact]

@@ -93,6 +93,8 @@ namespace Tests
 			TapItem(0, 1);   // now the use button
 			Assert.Equal("1", Print("MyData.SelectedTable"));
 			Assert.True(RunUntil(() => { lock (Game.Store.Lock) return Me.TableBackgroundID == 1; }));
+			Do("run 1");
+			Assert.Equal(gems - 500, Gem);   // the profile update after the equip carries the server's gems
 			Game.Stop();
 			Start();   // the next start's profile keeps the table
 			Do("run 3");

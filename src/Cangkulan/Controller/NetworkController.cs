@@ -1075,9 +1075,9 @@ namespace Cangkulan.Controller
 								// reference will not see later changes.
 								if (actorNumber == MyActor.ActorNumber)
 								{
+                                    temp.Items = MyActor.Items;
 									temp.Initialize(index, _sessionID, actorNumber, data, OnBoosterUse, MyActor.BoosterCard, OnMyActorUpdated);
                                     temp.OnLevelUp = MyActor.OnLevelUp;
-                                    temp.Items = MyActor.Items;
 									MyActor = temp;
 								}
 								else

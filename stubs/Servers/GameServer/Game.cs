@@ -571,12 +571,15 @@ namespace StandInServers
 			}
 			// back to the room: bots and players who left go (those keep the mark: told at their next rejoin), nobody is ready;
 			// each player hears of it when it leaves the result (before, the client still shows the game and adds the result itself)
+			bool ownerLeft = room.Actors[0].Peer == null;
 			room.Actors.RemoveAll(a => a.Peer == null);
 			foreach (var a in room.Actors)
 			{
 				a.Ready = a.InGame = a.Rejoining = false;
 				a.Hand.Clear();
 			}
+			if (ownerLeft)
+				SendRoomItems(room);
 			RoomChanged(room);
 		}
 
@@ -672,6 +675,7 @@ namespace StandInServers
 			peer.Actor = actor;
 			peer.InLobby = false;
 			Send(peer, OperationCode.JoinGame, Params(P.Actornr, actor.Nr));
+			SendRoomItems(g.Room, actor);
 			Send(peer, OCR.StartGame, Params(P.Name, g.Scene));
 			return true;
 		}

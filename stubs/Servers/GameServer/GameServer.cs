@@ -285,7 +285,9 @@ namespace StandInServers
 						else
 							peer.User.TableBackgroundID = id;
 						Send(peer, OperationCode.ChangeItem, Params(P.ItemType, type, P.ItemID, id));
-						SendItems(peer);
+						SendProfile(peer, 0);   // the profile's gems first: the items' update copies them into the client's MyData
+						if (room != null && me == room.Actors[0])
+							SendRoomItems(room);
 					}
 					break;
 				case (byte)OperationCode.Botype:
@@ -354,6 +356,17 @@ namespace StandInServers
 		{
 			Send(peer, OperationCode.UpdateItem, Params(P.ItemType, (byte)0, P.ItemID, peer.User.CardSleeveID));
 			Send(peer, OperationCode.UpdateItem, Params(P.ItemType, (byte)1, P.ItemID, peer.User.TableBackgroundID));
+		}
+
+		/// <summary>UpdateRoomSettings for the room's sleeve (type 0) and table (type 1), the owner's, to one actor or all.</summary>
+		static void SendRoomItems(GameRoom room, Actor to = null)
+		{
+			User owner = room.Actors.Count > 0 ? room.Actors[0].User : null;
+			foreach (var a in room.Actors.Where(a => to == null || a == to))
+			{
+				Send(a.Peer, OperationCode.UpdateRoomSettings, Params(P.ItemType, (byte)0, P.ItemID, owner != null ? owner.CardSleeveID : -1));
+				Send(a.Peer, OperationCode.UpdateRoomSettings, Params(P.ItemType, (byte)1, P.ItemID, owner != null ? owner.TableBackgroundID : -1));
+			}
 		}
 
 		/// <summary>A lobby join; one asking to rejoin (IsRequest) goes back into the user's running game, any other gives it up.</summary>
@@ -489,6 +502,7 @@ namespace StandInServers
 			room.Actors.Add(actor);
 			peer.Actor = actor;
 			Send(peer, OperationCode.JoinGame, Params(P.Actornr, actor.Nr));
+			SendRoomItems(room, actor);
 			Event(room, EventCode.Join);
 			RoomChanged(room);
 			CanStart(room);
@@ -514,8 +528,11 @@ namespace StandInServers
 				return;
 			}
 			SendResult(actor);
+			bool owner = actor == room.Actors[0];
 			room.Actors.Remove(actor);
 			room.Actors.RemoveAll(a => a.IsBot);
+			if (owner)
+				SendRoomItems(room);
 			Event(room, EventCode.Leave);
 			RoomChanged(room);
 			CanStart(room);
