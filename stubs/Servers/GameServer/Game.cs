@@ -675,7 +675,6 @@ namespace StandInServers
 			peer.Actor = actor;
 			peer.InLobby = false;
 			Send(peer, OperationCode.JoinGame, Params(P.Actornr, actor.Nr));
-			SendRoomItems(g.Room, actor);
 			Send(peer, OCR.StartGame, Params(P.Name, g.Scene));
 			return true;
 		}
