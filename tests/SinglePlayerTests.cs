@@ -264,6 +264,7 @@ namespace Tests
 			quickChat.onClick.Invoke();
 			Assert.True(RunUntil(() => bubble.ChatPanel.activeSelf && bubble.chatText.text != "halo", 5));
 			Assert.Contains(bubble.chatText.text, library.QuickChatCodes.Select(q => q.QuickChat));
+			Assert.Equal("(100.0, 800.0)", Print("EmoticonManager.ViewGenerator.ParentList.sizeDelta"));   // a row for each of the 8 emoticons, as wide as the list
 		}
 
 		[Fact]

@@ -45,7 +45,7 @@ namespace LansaRen.Utility
 
             // Example: padding 10+10, spacing 5, item height 100, three rows gives 20 + 3 × 105 =
             // 335.
-            if(_currentWidth > _width || index == 0)
+            if(_currentWidth + _spacingX + _addWidth > _width || index == 0)
             {
                 Debug.Log("total y : " + _totalHeight + ", margin y : " + _spacingY + ", add height : " + _addHeight);
                 _totalHeight = _totalHeight + _spacingY + _addHeight;
