@@ -83,7 +83,10 @@ namespace LansaRen.Cangkulan.View.Multiplayer
         /// </summary>
         private void OnDestroy()
         {
-            _instance = null;
+            if (_instance == this)
+            {
+                _instance = null;
+            }
         }
         
         /// <summary>
