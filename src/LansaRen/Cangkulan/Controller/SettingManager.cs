@@ -78,6 +78,11 @@ namespace LansaRen.Cangkulan.Controller
             {
                 _instance = this;
             }
+            else
+            {
+                Destroy(gameObject);
+                return;
+            }
 
             DontDestroyOnLoad(this);
 
