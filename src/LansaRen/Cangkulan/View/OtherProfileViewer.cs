@@ -34,11 +34,15 @@ namespace LansaRen.Cangkulan.View
             _window.SetActive(true);
 
             _name.text = data.Name;
-            // A null picture leaves the previous texture in place, which may be from the last
-            // player shown.
+            // A null picture clears the previous texture, which may be from the last player
+            // shown.
             if (data.ProfilePicture != null)
             {
                 this._profilePicture.texture = data.ProfilePicture;
+            }
+            else
+            {
+                this._profilePicture.texture = null;
             }
             _levelLarge.text = "Lvl : " + data.Level;
             _levelSmall.text = data.Level.ToString();
