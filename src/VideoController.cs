@@ -64,7 +64,7 @@ public class VideoController : MonoBehaviour {
         if (VideoTimeLeft != null)
         {
             VideoTimeLeft.gameObject.SetActive(true);
-            int timeLeftInSeconds = Mathf.CeilToInt(VideoDuration);
+            int timeLeftInSeconds = Mathf.CeilToInt(TimeToSkip);
             // The text is filled in and the label hidden, so it is ready when playback shows it.
             VideoTimeLeft.text = "You can skip in " + timeLeftInSeconds + " second" + (timeLeftInSeconds > 1 ? "s" : string.Empty);
             VideoTimeLeft.gameObject.SetActive(false);
@@ -242,7 +242,7 @@ public class VideoController : MonoBehaviour {
     void UpdateTimer()
     {
         // Rounded up, so 0.2 s left still reads "1 second"; the "s" is added only above 1.
-        int timeLeftInSeconds = Mathf.CeilToInt(_timeLeft);
+        int timeLeftInSeconds = Mathf.CeilToInt(_timeToSkip);
         VideoTimeLeft.text = "You can skip in " + timeLeftInSeconds + " second" + (timeLeftInSeconds > 1 ? "s" : string.Empty);
         // The interactable check makes this block run once, on the first frame the skip time has
         // run out.
