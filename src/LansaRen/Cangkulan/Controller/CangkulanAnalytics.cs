@@ -234,9 +234,7 @@ namespace LansaRen.Cangkulan.Controller
             eventData.Add("playerAmount", playerAmount);
             eventData.Add("minBet", minBet);
             eventData.Add("boosterUsed", booster);
-            // Reuses the ResultSinglePlayer event name, so these rows mix with the win and lose
-            // results under that name.
-            CustomEvent("ResultSinglePlayer", eventData);
+            CustomEvent("MultiPlayerGame", eventData);
 
             //GameAnalytic
             GameAnalytics.NewDesignEvent("MultiPlayer:PlayerAmount:" + playerAmount.ToString());
