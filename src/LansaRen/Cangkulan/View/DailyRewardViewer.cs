@@ -16,8 +16,8 @@ namespace LansaRen.Cangkulan.View
         private Image[] _listRewardImage;
 
         /// <summary>
-        /// Any negative index shows only the first slot as current. An index above the array length
-        /// marks every slot done except the last, which shows as current.
+        /// Any negative index shows only the first slot as current. An index equal to or above the array
+        /// length marks every slot done except the last, which shows as current.
         /// </summary>
         public void UpdateView(int currentClaimIndex)
         {
@@ -41,9 +41,7 @@ namespace LansaRen.Cangkulan.View
             }
             else
             {
-                // An index exactly equal to length falls through to the branch below. There every
-                // slot is below the index, so all show as claimed and none as current.
-                if (currentClaimIndex > length)
+                if (currentClaimIndex >= length)
                 {
                     for (int i = 0; i < length; i++)
                     {
