@@ -58,6 +58,12 @@ public class ManagerDemo : MonoBehaviour
         _getAdsInterstitialRequest.OnGetAdsInterstitialRequestComplete += OnGetAdsInterstitialRequestComplete;
     }
 
+    void OnDestroy()
+    {
+        Manager.OnInitSuccess -= InitSuccess;
+        Manager.OnInitFailed -= InitFailed;
+    }
+
     // Update is called once per frame
     void Update()
     {
