@@ -8,7 +8,7 @@ namespace LansaRen.PHPServerConn.Util
 	{
 		public ObscuredBool encryptAppData = false;
 		public ObscuredBool encryptAuthData = true;
-		public ObscuredString serverUrl = "http://203.0.113.10:81/Cangkulan/index.php";
+		public ObscuredString serverUrl = "https://203.0.113.10:81/Cangkulan/index.php";
 		public ObscuredString appSecret{
 			get{ return "YOUR_APP_SECRET";}
 		}
