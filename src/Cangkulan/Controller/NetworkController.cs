@@ -1631,8 +1631,8 @@ namespace Cangkulan.Controller
                 {
                     _networkClient.DebugReturn(DebugLevel.ERROR, operationResponse.DebugMessage);
                     // A failed join puts the state back to the lobby and tells the UI. Every other
-                    // error restores the state held before the last change and then leaves the
-                    // room.
+                    // error outside the lobby and a game restores the state held before the last
+                    // change and then leaves the room.
                     if (operationResponse.OperationCode == (byte)Cangkulan.Photon.Enums.OperationCode.JoinGame)
                     {
                         State = NetworkState.OnLobby;
@@ -1640,7 +1640,7 @@ namespace Cangkulan.Controller
                         if (OnCantJoinRoom != null)
                             OnCantJoinRoom();
                     }
-                    else if(State != NetworkState.OnGame || State != NetworkState.OnLobby)
+                    else if(State != NetworkState.OnGame && State != NetworkState.OnLobby)
                     {
                         // Restores the state held before the most recent State assignment, which
                         // is the one value the State setter keeps in _currentState. LeaveRoom then
