@@ -177,12 +177,11 @@ namespace Cangkulan.Controller
 		#region Unity Callback Function
 
 		/// <summary>
-		/// Keeps one instance. A second controller is destroyed only when its own DontDestroy is
-		/// false. A second one with DontDestroy set survives and takes over _instance.
+		/// Keeps one instance. A second controller is destroyed.
 		/// </summary>
 		private void Awake()
 		{
-            if (_instance != null && DontDestroy == false)
+            if (_instance != null)
             {
                 Destroy(this.gameObject);
                 return;
