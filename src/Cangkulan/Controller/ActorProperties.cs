@@ -80,7 +80,7 @@ namespace Cangkulan.Controller
 
         public UnityAction<int,int> OnLevelUp;
 
-        public ActorProperties(int level,int gems)
+        public ActorProperties(int level,int gems) : this()
         {
             _level = level;
             _gems = gems;
