@@ -456,6 +456,7 @@ namespace LansaRen.Cangkulan.Controller.HttpRequest
 				else
 				{
 					OnProfileImageLoaded(SA_Singleton<SPFacebook>.Instance.userInfo);
+					CheckRegisterDevice();
 				}
 			}
 			else
