@@ -63,6 +63,9 @@ namespace Tests
 				Do("run 0.5");
 			}
 			Do("call MenuController.StartGame");
+			Assert.True(RunUntil(() => UnityEngine.PlayerPrefs.GetInt("InGame") == 1, 5));
+			// Saved at once: a game killed from here on still gets its rejoin check at the next start.
+			Assert.Contains("\"InGame\":1", System.IO.File.ReadAllText(System.IO.Path.Combine(DataDir, "PlayerPrefs.json")));
 			Assert.True(RunUntil(() => Gm != null && !F<bool>(Gm, "_isWaitingReady") && MyTurn));
 		}
 

@@ -123,8 +123,7 @@ namespace LansaRen.Cangkulan.Controller.Menu
         }
 
         /// <summary>
-        /// Setting the flag to 1 leaves the write unsaved. Only the 0 write is flushed with Save,
-        /// so a crash before a later Save loses the 1.
+        /// Both writes are flushed with Save, so a crash in a game keeps the 1.
         /// </summary>
         public void SaveInGameState(bool inGameStatus)
         {
@@ -133,6 +132,7 @@ namespace LansaRen.Cangkulan.Controller.Menu
             if (inGameStatus)
             {
                 PlayerPrefs.SetInt("InGame", 1);
+                PlayerPrefs.Save();
             }
             else
             {
