@@ -36,6 +36,11 @@ namespace LansaRen.Cangkulan.Controller.Menu
             {
                 _instance = this;
             }
+            else
+            {
+                Destroy(this);
+                return;
+            }
 
             // A stored "InGame" flag of 1 from an earlier session marks that in-game status must
             // be checked after startup.
