@@ -59,9 +59,9 @@ namespace LansaRen.Cangkulan.Controller.Menu
         }
 
         /// <summary>
-        /// Named Destroy, not OnDestroy, so Unity does not call it on its own.
+        /// Called by Unity when the manager is destroyed.
         /// </summary>
-        private void Destroy()
+        private void OnDestroy()
         {
             NetworkController instance = NetworkController.Instance;
             instance.OnMyActorUpdated = (UnityAction<ActorProperties>)Delegate.Remove(instance.OnMyActorUpdated, new UnityAction<ActorProperties>(OnMyDataUpdate));
