@@ -30,13 +30,17 @@ namespace LansaRen.Cangkulan.Controller.HttpRequest
 
         void Awake()
         {
-            // Called before the instance check, so any instance survives scene loads; only the
-            // first becomes Instance and gets a dictionary.
+            // Called before the instance check; only the first becomes Instance and gets a
+            // dictionary, any other is destroyed.
             DontDestroyOnLoad(this);
             if (_instance == null)
             {
                 _instance = this;
                 _profilePictureDictionary = new Dictionary<string, Texture2D>();
+            }
+            else
+            {
+                Destroy(this);
             }
         }
 
