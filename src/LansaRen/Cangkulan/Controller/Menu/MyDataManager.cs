@@ -36,6 +36,11 @@ namespace LansaRen.Cangkulan.Controller.Menu
             {
                 _instance = this;
             }
+            else
+            {
+                Destroy(this);
+                return;
+            }
 
             // A stored "InGame" flag of 1 from an earlier session marks that in-game status must
             // be checked after startup.
@@ -54,9 +59,9 @@ namespace LansaRen.Cangkulan.Controller.Menu
         }
 
         /// <summary>
-        /// Named Destroy, not OnDestroy, so Unity does not call it on its own.
+        /// Called by Unity when the manager is destroyed.
         /// </summary>
-        private void Destroy()
+        private void OnDestroy()
         {
             NetworkController instance = NetworkController.Instance;
             instance.OnMyActorUpdated = (UnityAction<ActorProperties>)Delegate.Remove(instance.OnMyActorUpdated, new UnityAction<ActorProperties>(OnMyDataUpdate));
@@ -123,8 +128,7 @@ namespace LansaRen.Cangkulan.Controller.Menu
         }
 
         /// <summary>
-        /// Setting the flag to 1 leaves the write unsaved. Only the 0 write is flushed with Save,
-        /// so a crash before a later Save loses the 1.
+        /// Both writes are flushed with Save, so a crash in a game keeps the 1.
         /// </summary>
         public void SaveInGameState(bool inGameStatus)
         {
@@ -133,6 +137,7 @@ namespace LansaRen.Cangkulan.Controller.Menu
             if (inGameStatus)
             {
                 PlayerPrefs.SetInt("InGame", 1);
+                PlayerPrefs.Save();
             }
             else
             {
