@@ -183,6 +183,9 @@ namespace LansaRen.Cangkulan.Controller
         // Boosters skip the per-type check.
         while ( card.IsBooster == false && counterType[temp] > 10 )
         {
+          DeckModel.AddCard( card );
+          card = DeckModel.GetCardFromDeck();
+          temp = (int)card.Type;
         }
         DeckModel.AddCard( card );
 
