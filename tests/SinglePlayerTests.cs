@@ -193,6 +193,12 @@ namespace Tests
 			Assert.Equal((int)other[0], Gm.GVManager.LastNotGroupingIndex);
 			Assert.All(Handlers, h => Assert.False(h != null && h.enabled));   // the open suit is not the lead
 			Do("call GameManager.CreateViewGroupingCard " + (int)lead);
+			// Each booster, two of a type among them, opens with its own card.
+			Card wild = C(CardType.Wild, CardNumber.Booster), wild2 = C(CardType.Wild, CardNumber.Booster), addRound = C(CardType.AddRound, CardNumber.Booster);
+			foreach (Card booster in new[] { wild, wild2, addRound })
+				Gm.PlayerModels[0].AddCard(booster);
+			Do("call GameManager.CreateViewGroupingCard " + (int)lead);
+			Assert.Equal(new[] { wild, wild2, addRound }, Handlers.Skip(3 + 1).Select(h => h.enabled ? Gm.PlayerModels[0].Cards[h.IndexObject] : null));
 			Drag(Gm.PlayerModels[0].Cards.IndexOf(match));
 			Assert.True(RunUntil(() => Gm.PlayAreaModel.PlayDeck[0].Contains(match), 5));
 		}

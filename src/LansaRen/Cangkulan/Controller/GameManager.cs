@@ -723,7 +723,7 @@ namespace LansaRen.Cangkulan.Controller
 
     /// <summary>
     /// Converts a hand index into the index of its view slot while grouping is on. Each change of
-    /// type opens one slot, and every card of the ungrouped type gets its own slot. Example: types
+    /// type opens one slot, and every card of the ungrouped type or booster gets its own slot. Example: types
     /// [0,0,1,1,1] with ungrouped type 1 and indexCardOnHands 4 gives 3.
     /// </summary>
     public int GetIndexView( int indexCardOnHands )
@@ -737,9 +737,9 @@ namespace LansaRen.Cangkulan.Controller
       for ( int i = 0; i < indexCardOnHands; i++ )
       {
         card = gameCards[i];
-        // Cards of the ungrouped type always advance the slot, even when the previous card had the
-        // same type.
-        if ( (int)card.Type != temp || (int)card.Type == GVManager.LastNotGroupingIndex )
+        // Cards of the ungrouped type and boosters always advance the slot, even when the previous
+        // card had the same type.
+        if ( (int)card.Type != temp || (int)card.Type == GVManager.LastNotGroupingIndex || card.IsBooster )
         {
           temp = (int)card.Type;
           indexView++;

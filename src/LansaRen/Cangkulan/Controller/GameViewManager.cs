@@ -158,7 +158,10 @@ namespace LansaRen.Cangkulan.Controller
 				{
                     currentCardObj = Factory.InstansiateCard(CardFactoryType.Player, currentCard);
 					cardViewer.AddCard(index, currentCardObj);
-					cardViewer.IndexNotGroupingCard[(int)currentCard.Type] = i;
+					if (cardViewer.IndexNotGroupingCard[(int)currentCard.Type] == -2)
+					{
+						cardViewer.IndexNotGroupingCard[(int)currentCard.Type] = i;
+					}
 					index++;
 				}
 			}
@@ -316,9 +319,8 @@ namespace LansaRen.Cangkulan.Controller
                     if (i == typeNotGroup || i == (int)CardType.AddRound ||  i == (int)CardType.Balance || i == (int)CardType.Exchange || i == (int)CardType.Wild)
 					{
 						BoosterIndex = cardIndex;
-						// Consumes the whole run of the not-grouped type starting at its first
-						// card. For a special type it usually runs once, unless the next card is
-						// of the not-grouped type.
+						// Consumes the whole run of this type starting at its first card: the
+						// not-grouped type, or each booster of a special type.
 						do
 						{
 							// With hasPutCard set, nothing is enabled or filtered, but index still
@@ -347,7 +349,7 @@ namespace LansaRen.Cangkulan.Controller
 
 							BoosterIndex++;
 							index++;
-						} while(BoosterIndex < cardCount && (int)cards [BoosterIndex].Type == typeNotGroup);
+						} while(BoosterIndex < cardCount && (int)cards [BoosterIndex].Type == i);
 
 					}
 				}
