@@ -11,7 +11,7 @@ namespace LansaRen.Cangkulan.Controller
     public class DragCardHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         /// <summary>
-        /// Screen-space distance in pixels below which a release counts as a click, not a drag.
+        /// Distance, in the card's position units, below which a release counts as a click, not a drag.
         /// </summary>
         private const float _rangeThreshold = 50f;
 
@@ -96,7 +96,7 @@ namespace LansaRen.Cangkulan.Controller
         public void OnEndDrag(PointerEventData eventData)
         {
 			//determine is the mouse position is can be count as drag or just click
-            if (Vector3.Magnitude(Input.mousePosition - StartPosition) > _rangeThreshold)
+            if (Vector3.Magnitude(GetMousePosition() - StartPosition) > _rangeThreshold)
             {
                 // Play only if the card's base, minus the drag offset, ended above its start, for
                 // example start y 100 and card y 200 gives 140, which plays.
