@@ -82,6 +82,10 @@ namespace LansaRen.Cangkulan.Controller
         /// <param name="eventData">Event data.</param>
         public void OnDrag(PointerEventData eventData)
         {
+            if (!IsThisCardOnDrag())
+            {
+                return;
+            }
             CurrentMousePosition = GetMousePosition();
             transform.position = new Vector3(CurrentMousePosition.x + _additionalOnDragPosition.x,
                     CurrentMousePosition.y + _additionalOnDragPosition.y,
@@ -95,6 +99,10 @@ namespace LansaRen.Cangkulan.Controller
 		/// <param name="eventData"></param>
         public void OnEndDrag(PointerEventData eventData)
         {
+            if (!IsThisCardOnDrag())
+            {
+                return;
+            }
 			//determine is the mouse position is can be count as drag or just click
             if (Vector3.Magnitude(GetMousePosition() - StartPosition) > _rangeThreshold)
             {
