@@ -33,6 +33,7 @@ namespace LansaRen.Cangkulan.View
 
             CardNumber.enabled = false;
             CardNumberIcon.enabled = false;
+            _isTextActive = false;
 
             Cards.Add(card);
             UpdateView();
