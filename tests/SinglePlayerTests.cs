@@ -275,7 +275,7 @@ namespace Tests
 		[Fact]
 		public void WhenTheDeckIsOutASeatThatCannotFollowTakesTheTable()
 		{
-			StartSingle(11);
+			StartSingle(17);
 			PlayArea area = Gm.PlayAreaModel;
 			Card open = area.FirstPlayDeck;
 			Arrange(1, Enumerable.Range(0, 4).Where(t => t != (int)open.Type).Select(t => C((CardType)t, CardNumber.Five)).ToArray());
