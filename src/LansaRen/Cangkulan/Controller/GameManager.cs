@@ -265,6 +265,7 @@ namespace LansaRen.Cangkulan.Controller
             DeckModel.AddCard( card );
             card = DeckModel.GetCardFromDeck();
           } while ( (int)card.Type == temp );
+          temp = (int)card.Type;
 
           if ( card.IsBooster == false )
           {
