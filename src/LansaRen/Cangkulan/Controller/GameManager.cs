@@ -183,6 +183,9 @@ namespace LansaRen.Cangkulan.Controller
         // Boosters skip the per-type check.
         while ( card.IsBooster == false && counterType[temp] > 10 )
         {
+          DeckModel.AddCard( card );
+          card = DeckModel.GetCardFromDeck();
+          temp = (int)card.Type;
         }
         DeckModel.AddCard( card );
 
@@ -262,6 +265,7 @@ namespace LansaRen.Cangkulan.Controller
             DeckModel.AddCard( card );
             card = DeckModel.GetCardFromDeck();
           } while ( (int)card.Type == temp );
+          temp = (int)card.Type;
 
           if ( card.IsBooster == false )
           {
@@ -720,7 +724,7 @@ namespace LansaRen.Cangkulan.Controller
 
     /// <summary>
     /// Converts a hand index into the index of its view slot while grouping is on. Each change of
-    /// type opens one slot, and every card of the ungrouped type gets its own slot. Example: types
+    /// type opens one slot, and every card of the ungrouped type or booster gets its own slot. Example: types
     /// [0,0,1,1,1] with ungrouped type 1 and indexCardOnHands 4 gives 3.
     /// </summary>
     public int GetIndexView( int indexCardOnHands )
@@ -734,9 +738,9 @@ namespace LansaRen.Cangkulan.Controller
       for ( int i = 0; i < indexCardOnHands; i++ )
       {
         card = gameCards[i];
-        // Cards of the ungrouped type always advance the slot, even when the previous card had the
-        // same type.
-        if ( (int)card.Type != temp || (int)card.Type == GVManager.LastNotGroupingIndex )
+        // Cards of the ungrouped type and boosters always advance the slot, even when the previous
+        // card had the same type.
+        if ( (int)card.Type != temp || (int)card.Type == GVManager.LastNotGroupingIndex || card.IsBooster )
         {
           temp = (int)card.Type;
           indexView++;
