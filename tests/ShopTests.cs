@@ -77,6 +77,12 @@ namespace Tests
 			Assert.Equal(new[] { "Default Sleeve", "Red Sleeve", "Gold Sleeve" }, sleeves.Select(v => v.ItemName.text));
 			Assert.False(sleeves[1].ItemPrice.gameObject.activeSelf);   // owned: a use button instead of the price
 			Assert.True(sleeves[2].ItemPrice.gameObject.activeSelf);
+
+			Field<BackEnd.Catalogue>(Game.BackEnd, "_catalogue").Items[1].Packs = null;   // the server fails on Wood Table's pack
+			Do("call InAppPurchaseManager.QueryInventory");   // the shop's lists are rebuilt: the rest still load
+			Assert.True(RunUntil(() => Field<ShopItemViewManager>(Shop, "_backgroundViewManager").ItemList.Count == 2 && !Loading));
+			Assert.Equal(new[] { "Default Background", "Green Table" }, Field<ShopItemViewManager>(Shop, "_backgroundViewManager").ItemList.Select(v => v.ItemName.text));
+			Assert.Equal(3, Field<ShopItemViewManager>(Shop, "_sleeveViewManager").ItemList.Count);
 		}
 
 		[Fact]

@@ -102,7 +102,7 @@ namespace LansaRen.Cangkulan.Controller.HttpRequest
 
             _shopItemPackRequest = new GetShopItemPackRequest();
             _shopItemPackRequest.OnGetShopItemPackRequestComplete = OnGetShopItemPackRequestComplete;
-            _shopItemPackRequest.OnRequestErrorEvent = OnFailedRequest;
+            _shopItemPackRequest.OnRequestErrorEvent = OnFailedItemPackRequest;
 
             _purchaseRequest = new PurchaseItemPackRequest();
             _purchaseRequest.OnGetitemPackRequestComplete = OnGetitemPackRequestComplete;
@@ -692,6 +692,14 @@ namespace LansaRen.Cangkulan.Controller.HttpRequest
             LoadingNotificationManager.Instance.CloseNotification();
             WarningNotificationManager.Instance.ShowNotification("error : " + errorCode);
         }
+
+        private void OnFailedItemPackRequest(int errorCode)
+        {
+            OnFailedRequest(errorCode);
+            // Like a bad response, a failed request lets the waiting coroutine move on to the next
+            // item.
+            _isRequestItemPackDone = true;
+        }
         #endregion
         private void OnGetitemPackRequestComplete(int userCoin)
         {
@@ -748,8 +756,8 @@ namespace LansaRen.Cangkulan.Controller.HttpRequest
                 _isRequestItemPackDone = false;
                 Debug.Log("item - " + i + " send item pack request " + _currentItemDataRequest.Id);
                 _shopItemPackRequest.SendRequest(_currentItemDataRequest.Id);
-                // Waits a frame at a time until the pack callback sets the flag; if that callback
-                // never comes, loading stops here.
+                // Waits a frame at a time until the pack callback or its error handler sets the
+                // flag.
                 while (!_isRequestItemPackDone)
                 {
                    yield return null;
