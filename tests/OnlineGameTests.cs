@@ -6,6 +6,8 @@ using UnityEngine.StandIn;
 using Xunit;
 using GM = LansaRen.Cangkulan.Controller.Multiplayer.GameManager;
 using MC = LansaRen.Cangkulan.Controller.Multiplayer.MenuController;
+using OperationCode = Cangkulan.Photon.Enums.OperationCode;
+using P = Cangkulan.Photon.Enums.ParameterCode;
 
 namespace Tests
 {
@@ -192,6 +194,64 @@ namespace Tests
 			Do("call MenuController.Rejoin");
 			Assert.True(RunUntil(() => Scene == "MultiPlayer" && Gm != null && !F<bool>(Gm, "_isWaitingReady"), 10));
 			Assert.False(GM.IsRejoin);
+		}
+
+		/// <summary>Seat 3 in another's room (the owner in seat 2 leaves at the start, an idle player in seat 1): a rejoin while
+		/// seat 1 waits, after seats 2, 3 and 0 have played, in round 0 and in a later round, lays the open cards out again.</summary>
+		[Fact]
+		public void RejoinBehindTheLeadersSeatLaysTheOpenCardsOut()
+		{
+			Engine.Seed(seed);
+			StartAsGuest();
+			var owner = new SecondPlayer(Game.ServerUrl);
+			var idle = new SecondPlayer(Game.ServerUrl);
+			using (owner)
+			using (idle)
+			{
+				Assert.True(RunUntil(() => owner.Last(OperationCode.GetID) != null && idle.Last(OperationCode.GetID) != null, 5));
+				owner.Join("r", new System.Collections.Hashtable { { (byte)P.GameName, "R" }, { (byte)P.Bet, 50 }, { (byte)P.Password, "" }, { (byte)P.MaxPlayer, 3 } }, 2);
+				idle.Join("r", null, 1);
+				Do("call MenuController.JoinLobby");
+				Do("run 2");
+				Do("call MenuController.JoinGame r");
+				MC menu = Engine.Find<MC>();
+				Assert.True(RunUntil(() => menu.IsInGameRoom, 5));
+				Do("run 1");
+				menu.SitHereButton[menu.GetViewIndexBaseDataIndex(3)].onClick.Invoke();
+				Assert.True(RunUntil(() => menu.MySeatIndex == 3 && menu.TextOnReadyOrStartButton.text == "Ready", 5));
+				menu.ReadyOrStartButton.onClick.Invoke();
+				Assert.True(RunUntil(() => menu.TextOnReadyOrStartButton.text == "Cancel", 5));
+				idle.Ready(true);
+				Do("run 1");
+				owner.Send(OperationCode.StartGame);
+				Assert.NotNull(idle.Await((byte)Cangkulan.Controller.NetworkPeer.OperationCodeResponse.StartGame));
+				idle.Send(OperationCode.InGamePeer, 241, true);
+				owner.Leave();
+				for (int rejoins = 0; rejoins < 2; )
+				{
+					Assert.True(RunUntil(() => Done || MyTurn || Behind(rejoins > 0), 60));
+					Assert.False(Done);
+					if (MyTurn)
+					{
+						Move(false);
+						continue;
+					}
+					DropAndRejoin();
+					Assert.Equal(rejoins == 0 ? 1 : 0, Gm.FirstPlayAreaViewer.PlayerAreaCards.Count);
+					Assert.Equal(3, Gm.PlayAreaViewer.Sum(v => v.PlayerAreaCards.Count));
+					rejoins++;
+				}
+			}
+		}
+
+		/// <summary>Seat 1's turn, seats 2, 3 and 0 having played this round (round 0: after the deck's card).</summary>
+		bool Behind(bool laterRound)
+		{
+			lock (Game.Store.Lock)
+			{
+				StandInServers.GameServer.Game g = Me.InGame;
+				return g != null && g.Dealt && g.Turn == 1 && (laterRound ? g.Round > 0 && g.Table.Count == 3 : g.Round == 0 && g.Table.Count == 4);
+			}
 		}
 
 		[Fact]

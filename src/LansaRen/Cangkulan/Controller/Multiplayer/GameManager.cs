@@ -1228,10 +1228,9 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
                     {
                         // Rejoin seat of the first open card, working back from the current turn.
                         // Example with 4 players: currentTurn 2, 6 open cards gives (2 - 6 % 4 +
-                        // 1) % 4 = 1. If currentTurn is smaller than the remainder the left
-                        // operand is negative and C# % keeps the sign, so the result can fall
-                        // below zero.
-                        int startSeatIndex = (currentTurn - playAreaLength % _playerNumber + 1)%_playerNumber;
+                        // 1 + 4) % 4 = 1. Adding _playerNumber keeps the left operand positive
+                        // when currentTurn is smaller than the remainder.
+                        int startSeatIndex = (currentTurn - playAreaLength % _playerNumber + 1 + _playerNumber)%_playerNumber;
                         int startIndexView = GetViewIndexBaseDataIndex(startSeatIndex);
                         // Counts how many players have already acted in the current lap;
                         // CheckAddRound compares this against _playerNumber to spot the end of a
@@ -1268,9 +1267,9 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
                         FirstPlayAreaViewer.SetPlayerArea(cObject);
 
                         // Same walk-back as the later-round case, but the deck card is left out of
-                        // the count. Example: currentTurn 3 with 3 open cards gives (3 - 2 + 1) %
-                        // 4 = 2.
-                        int startSeatIndex = (currentTurn - (playAreaLength - 1) + 1)%_playerNumber;
+                        // the count. Example: currentTurn 3 with 3 open cards gives (3 - 2 % 4 + 1
+                        // + 4) % 4 = 2.
+                        int startSeatIndex = (currentTurn - (playAreaLength - 1) % _playerNumber + 1 + _playerNumber)%_playerNumber;
                         int startIndexView = GetViewIndexBaseDataIndex(startSeatIndex);
                         _numberPlayerHasTurn = (playAreaLength)%_playerNumber;
                         string playAreaCardLog = "set player area rejoin : ";
