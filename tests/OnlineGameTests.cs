@@ -255,6 +255,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TakingTheOpenCardsInRoundZeroTakesTheDecksCardOffTheTable()
+		{
+			seed = 1;   // the guest, who leads, has no card of the open card's type
+			StartOnline();
+			lock (Game.Store.Lock)
+				Me.InGame.Deck.Clear();   // nothing left to draw: the Cangkul takes the table
+			Do("call GameManager.DrawCard");
+			Assert.True(RunUntil(() => Hand.Count == 8 && MyTurn, 10));
+			Assert.Empty(Gm.FirstPlayAreaViewer.PlayerAreaCards);
+		}
+
+		[Fact]
 		public void APlayerWhoNeverActsIsPlayedWhenItsTurnRunsOut()
 		{
 			StartOnline();

@@ -2174,6 +2174,13 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
 
             PlayAreaViewer pav = FirstPlayAreaViewer;
             int cardCount = pav.PlayerAreaCards.Count;
+            for (int j = 0; j < cardCount; j++)
+            {
+                GameObject cObject = pav.PlayerAreaCards[j];
+                Factory.AddPool(CardFactoryType.Other, cObject);
+            }
+            pav.PlayerAreaCards.Clear();
+
             for (int i = 0; i < PlayAreaViewer.Length; i++)
             {
                 pav = PlayAreaViewer[i];
