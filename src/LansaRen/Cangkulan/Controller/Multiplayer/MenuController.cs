@@ -1234,13 +1234,12 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
         }
 
         /// <summary>
-        /// The local OwnerIndex hides the property and is used only for this view. The button
-        /// listeners are replaced, so an owner change never leaves both the Start and Ready actions
-        /// attached.
+        /// OwnerIndex is looked up again for the new owner. The button listeners are replaced, so
+        /// an owner change never leaves both the Start and Ready actions attached.
         /// </summary>
         private IEnumerator UpdateChangeOwnerView(ActorProperties newOwner)
         {
-            int OwnerIndex = FindPlayerIndexByActorNumber(ListPlayer, newOwner.ActorNumber);
+            OwnerIndex = FindPlayerIndexByActorNumber(ListPlayer, newOwner.ActorNumber);
 
             //update room button
             ReadyOrStartButton.onClick.RemoveAllListeners();
