@@ -1299,9 +1299,12 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
                 Debug.LogError("my index not set yet update change owner view");
             }
 
-            // Redraws the seats so the owner crown and kick buttons follow the new owner. This
-            // assumes MyIndex is a valid index.
-            yield return StartCoroutine(UpdateProfileView(ListPlayer, ListPlayer[MyIndex]));
+            // Redraws the seats so the owner crown and kick buttons follow the new owner, once
+            // MyIndex is known.
+            if (MyIndex != -1)
+            {
+                yield return StartCoroutine(UpdateProfileView(ListPlayer, ListPlayer[MyIndex]));
+            }
         }
 
         private IEnumerator UpdateRoomProperties(RoomProperties roomProperties)
