@@ -498,6 +498,7 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
                         }
                         else
                         {
+                            NetworkController.NetworkState prevState = _prevState;
                             // Accepting an invitation while in a room first leaves the room. The
                             // invitation is sent once the lobby is reached again, and _prevState
                             // is not advanced in that case.
@@ -519,14 +520,12 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
                                 _prevState = NetworkController.NetworkState.OnLobby;
                             }
 
-                            // _prevState is read after it may have been set to OnLobby above. That
-                            // only happens for the Connected and OnGame cases, which are already
-                            // chosen by UpdateLobbyView, so the analytics branch sees the value
-                            // that held before this call only when no update happened.
-                            if(_prevState == NetworkController.NetworkState.Connected || _prevState == NetworkController.NetworkState.LeaveLobby)
+                            // The analytics branch reads the state that held before this call,
+                            // as _prevState may have been set to OnLobby above.
+                            if(prevState == NetworkController.NetworkState.Connected || prevState == NetworkController.NetworkState.LeaveLobby)
                             {
                                 CangkulanAnalytics.SendJoinLobbyAnalytics();
-                            }else if(_prevState == NetworkController.NetworkState.OnGame)
+                            }else if(prevState == NetworkController.NetworkState.OnGame)
                             {
                                 CangkulanAnalytics.SendLeaveRoomAnalytics();
                             }
