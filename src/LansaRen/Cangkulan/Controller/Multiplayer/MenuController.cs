@@ -2765,10 +2765,12 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
         }
 
         /// <summary>
-        /// Ends any rejoin attempt: clears the flag, the timer and the saved in-game marker.
+        /// Ends any rejoin attempt: clears the cant-join handler, the flag, the timer and the saved
+        /// in-game marker.
         /// </summary>
         private void RejoinDoneAction()
         {
+            _networkControllerClient.OnCantJoinRoom -= OnCantJoinRoom;
             GameManager.IsRejoin = false;
             TimeoutManager.Instance.StopTimer();
             MyDataManager.Instance.SaveInGameState(false);
