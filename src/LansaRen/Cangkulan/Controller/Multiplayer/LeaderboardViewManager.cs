@@ -45,11 +45,14 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
                 LeaderboardItem leaderboardItem = leaderboard[i];
                 LeaderboardViewer viewer = _factory.InstansiateItem().GetComponent<LeaderboardViewer>();
                 viewer.Rank.text = leaderboardItem.Rank.ToString();
-                // With no photo, the row keeps whatever texture it already had, possibly one from
-                // its earlier use in the pool.
+                // With no photo, the texture a pooled row had from its earlier use is cleared.
                 if (leaderboardItem.ProfilePicture != null)
                 {
                     viewer.ProfilePicture.texture = leaderboardItem.ProfilePicture;
+                }
+                else
+                {
+                    viewer.ProfilePicture.texture = null;
                 }
                 viewer.Name.text = leaderboardItem.Name;
                 viewer.Wins.text = leaderboardItem.Wins.ToString();
