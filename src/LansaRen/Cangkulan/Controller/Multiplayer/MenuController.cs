@@ -498,6 +498,7 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
                         }
                         else
                         {
+                            NetworkController.NetworkState prevState = _prevState;
                             // Accepting an invitation while in a room first leaves the room. The
                             // invitation is sent once the lobby is reached again, and _prevState
                             // is not advanced in that case.
@@ -519,14 +520,12 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
                                 _prevState = NetworkController.NetworkState.OnLobby;
                             }
 
-                            // _prevState is read after it may have been set to OnLobby above. That
-                            // only happens for the Connected and OnGame cases, which are already
-                            // chosen by UpdateLobbyView, so the analytics branch sees the value
-                            // that held before this call only when no update happened.
-                            if(_prevState == NetworkController.NetworkState.Connected || _prevState == NetworkController.NetworkState.LeaveLobby)
+                            // The analytics branch reads the state that held before this call,
+                            // as _prevState may have been set to OnLobby above.
+                            if(prevState == NetworkController.NetworkState.Connected || prevState == NetworkController.NetworkState.LeaveLobby)
                             {
                                 CangkulanAnalytics.SendJoinLobbyAnalytics();
-                            }else if(_prevState == NetworkController.NetworkState.OnGame)
+                            }else if(prevState == NetworkController.NetworkState.OnGame)
                             {
                                 CangkulanAnalytics.SendLeaveRoomAnalytics();
                             }
@@ -1234,13 +1233,12 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
         }
 
         /// <summary>
-        /// The local OwnerIndex hides the property and is used only for this view. The button
-        /// listeners are replaced, so an owner change never leaves both the Start and Ready actions
-        /// attached.
+        /// OwnerIndex is looked up again for the new owner. The button listeners are replaced, so
+        /// an owner change never leaves both the Start and Ready actions attached.
         /// </summary>
         private IEnumerator UpdateChangeOwnerView(ActorProperties newOwner)
         {
-            int OwnerIndex = FindPlayerIndexByActorNumber(ListPlayer, newOwner.ActorNumber);
+            OwnerIndex = FindPlayerIndexByActorNumber(ListPlayer, newOwner.ActorNumber);
 
             //update room button
             ReadyOrStartButton.onClick.RemoveAllListeners();
@@ -1300,9 +1298,12 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
                 Debug.LogError("my index not set yet update change owner view");
             }
 
-            // Redraws the seats so the owner crown and kick buttons follow the new owner. This
-            // assumes MyIndex is a valid index.
-            yield return StartCoroutine(UpdateProfileView(ListPlayer, ListPlayer[MyIndex]));
+            // Redraws the seats so the owner crown and kick buttons follow the new owner, once
+            // MyIndex is known.
+            if (MyIndex != -1)
+            {
+                yield return StartCoroutine(UpdateProfileView(ListPlayer, ListPlayer[MyIndex]));
+            }
         }
 
         private IEnumerator UpdateRoomProperties(RoomProperties roomProperties)
@@ -2764,10 +2765,12 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
         }
 
         /// <summary>
-        /// Ends any rejoin attempt: clears the flag, the timer and the saved in-game marker.
+        /// Ends any rejoin attempt: clears the cant-join handler, the flag, the timer and the saved
+        /// in-game marker.
         /// </summary>
         private void RejoinDoneAction()
         {
+            _networkControllerClient.OnCantJoinRoom -= OnCantJoinRoom;
             GameManager.IsRejoin = false;
             TimeoutManager.Instance.StopTimer();
             MyDataManager.Instance.SaveInGameState(false);
