@@ -2760,7 +2760,7 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
 
         /// <summary>
         /// Maps a hand index to a card slot in the grouped view. A new slot starts at each change
-        /// of type, and every card of the type left ungrouped gets its own slot. The card at
+        /// of type, and every card of the type left ungrouped or booster gets its own slot. The card at
         /// indexCardOnHands itself is not counted.
         /// </summary>
         public int GetIndexView(int indexCardOnHands)
@@ -2770,9 +2770,9 @@ namespace LansaRen.Cangkulan.Controller.Multiplayer
             for (int i = 0; i < indexCardOnHands; i++)
             {
                 Card c = _myCard[i];
-                // Cards of LastNotGroupingIndex always add a slot, so they are never folded into a
+                // Cards of LastNotGroupingIndex and boosters always add a slot, so they are never folded into a
                 // group.
-                if ((int)c.Type != prevType || (int)c.Type == GVManager.LastNotGroupingIndex)
+                if ((int)c.Type != prevType || (int)c.Type == GVManager.LastNotGroupingIndex || c.IsBooster)
                 {
                     prevType = (int)c.Type;
                     indexView++;
