@@ -1451,7 +1451,7 @@ namespace Cangkulan.Controller
             int roomBet = int.Parse(roomValue[((byte)Cangkulan.Photon.Enums.RoomValue.Bet)].ToString());
             int roomMaxPlayer = int.Parse(roomValue[((byte)Cangkulan.Photon.Enums.RoomValue.MaxPlayer)].ToString());
             bool roomIsPlaying = bool.Parse(roomValue[((byte)Cangkulan.Photon.Enums.RoomValue.isPlaying)].ToString());
-            string botype = roomValue[(int)Cangkulan.Photon.Enums.RoomValue.BotType].ToString();
+            string botype = roomValue[((byte)Cangkulan.Photon.Enums.RoomValue.BotType)].ToString();
 
             Room actualRoom = new Room(roomID, roomName, playerCount, roomPassword, roomBet, roomMaxPlayer, roomIsPlaying, botype);
 

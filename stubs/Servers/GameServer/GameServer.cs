@@ -601,9 +601,8 @@ namespace StandInServers
 			}
 			string[] entry = RoomEntry(room);
 			var table = new Hashtable();
-			for (int i = 0; i < (int)RoomValue.BotType; i++)
+			for (int i = 0; i <= (int)RoomValue.BotType; i++)
 				table[(byte)i] = entry[i];
-			table[(int)RoomValue.BotType] = entry[(int)RoomValue.BotType];
 			Send(peer, OperationCode.Search, Params(111, room.Id, P.Room, table));
 		}
 

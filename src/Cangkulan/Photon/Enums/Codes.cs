@@ -140,7 +140,7 @@ namespace Cangkulan.Photon.Enums
 
 	/// <summary>
 	/// Positions in a room's string[] of the room list, and byte keys of a search result's room
-	/// Hashtable (BotType there is keyed by int).
+	/// Hashtable.
 	/// </summary>
 	public enum RoomValue
 	{
